@@ -129,6 +129,22 @@ public sealed class Move : IEquatable<Move>
         return SrcSquare != DstSquare && (!IsPromote || Piece.CanPromote() && !Piece.IsPromoted());
     }
 
+    /// <summary>
+    /// 「▲７六歩(77)」のような、ShogiParserで読み戻せる日本語の指し手にします。
+    /// </summary>
+    public override string ToString()
+    {
+        return new LiteralMove
+        {
+            Colour = Colour,
+            SpecialMoveType = SpecialMoveType,
+            DstSquare = DstSquare,
+            Piece = Piece.GetKind(),
+            ActionType = IsDrop ? LiteralActionType.Drop : IsPromote ? LiteralActionType.Promote : LiteralActionType.None,
+            SrcSquare = SrcSquare,
+        }.ToString();
+    }
+
     public bool Equals(Move? other)
     {
         if (other is null) return false;

@@ -118,7 +118,7 @@ namespace WhaleLibrary.ViewModel
         /// <summary>
         /// USIの行区切り文字のドットネット向け正規表現オブジェクトを取得する
         /// </summary>
-        private static readonly Regex NewlineRegex = new Regex("(\\r\\n)|\\r|\\n");
+        private static readonly Regex NewlineRegex = new Regex("\\r\\n|\\r|\\n");
 
         #endregion
 

@@ -5,9 +5,6 @@ using Newtonsoft.Json;
 using Ragnarok;
 using Ragnarok.ObjectModel;
 using Ragnarok.Utility;
-using WhaleLibrary.Shogi;
-using WhaleLibrary.Shogi.Operation;
-using WhaleLibrary.Time;
 
 namespace WhaleLibrary.File.Json;
 

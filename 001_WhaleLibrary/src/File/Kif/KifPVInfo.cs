@@ -81,7 +81,7 @@ public static class KifPVInfo
 
         try
         {
-            var splits = line[1..line.Length].Split(" ", StringSplitOptions.RemoveEmptyEntries);
+            var splits = line.Substring(1).Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
             if (splits.Length == 0)
                 return null;
 
@@ -111,7 +111,7 @@ public static class KifPVInfo
             return null;
 
         if (splits.Length <= 1 || !splits[1].StartsWith("候補")
-            || !int.TryParse(splits[1][2..splits[1].Length], out var candNo))
+            || !int.TryParse(splits[1].Substring(2), out var candNo))
             return null;
 
         // Clamps to 0..20; for example 候補0 gives 0 and 候補25 gives 20.
@@ -228,7 +228,7 @@ public static class KifPVInfo
             if (!cloned.DoMove(move, flags))
                 break;
             yield return move;
-            pvStr = pvStr[parsed.Length..pvStr.Length];
+            pvStr = pvStr.Substring(parsed.Length);
         }
     }
 }
