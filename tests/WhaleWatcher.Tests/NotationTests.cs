@@ -1,6 +1,9 @@
 using WhaleLibrary.Core;
+using WhaleLibrary.File;
 using WhaleLibrary.File.Csa;
 using WhaleLibrary.File.Kif;
+using WhaleLibrary.Model;
+using WhaleWatcher.Csa;
 using Xunit;
 
 namespace WhaleWatcher.Tests;
@@ -67,6 +70,14 @@ public class NotationTests
         Assert.Equal(Square.SQ49, board.ConvertMoveFromLiteral(ShogiParser.ParseMove("５八金右", true)!, true)!.SrcSquare);
         Assert.Equal(Square.SQ69, board.ConvertMoveFromLiteral(ShogiParser.ParseMove("58金左", true)!, true)!.SrcSquare);
         Assert.Equal(Square.SQ69, board.ConvertMoveFromLiteral(ShogiParser.ParseMove("５八金(69)", true)!, true)!.SrcSquare);
+
+        // 棋譜のノードは親の局面で変換します。
+        var root = new MoveNode(board, null);
+        var right = root.GetMove(ShogiParser.ParseMove("５八金右", true)!, true)!;
+        var after = board.Clone(false);
+        Assert.True(after.DoMove(right));
+        Assert.Equal("▲５八金右", new MoveNode(right, after, null) { Parent = root }.GetLiteralMove(false)!.ToString());
+        Assert.Null(root.GetLiteralMove(false));
 
         // 「同」は直前の指し手の升です。
         var played = Play("+7776FU", "-3334FU", "+8822UM");
@@ -140,6 +151,33 @@ public class NotationTests
         Assert.Equal(Piece.None, handicap.Board[8, 2]);
         Assert.Equal(Colour.Black, handicap.Board.Turn);
         Assert.False(new CsaBoardParser().TryParse("P1-KY-KE-XX"));
+    }
+
+    [Fact]
+    public void CsaGameSummaryGivesNamesTimesAndTheStartBoard()
+    {
+        var summary = new[]
+        {
+            "Protocol_Version:1.2", "Game_ID:20261214-001", "Name+:sente", "Name-:gote", "Your_Turn:-",
+            "Rematch_On_Draw:NO", "To_Move:+", "BEGIN Time", "Time_Unit:1sec", "Total_Time:600", "Byoyomi:10",
+            "END Time", "BEGIN Position",
+        }.Concat(new Board().ToCsa().Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries))
+         .Concat(new[] { "+7776FU,T12", "END Position" });
+
+        var data = new CsaGameData();
+        Assert.All(summary, line => Assert.True(data.TryParseCommand(line), line));
+        Assert.Equal("sente", data.BlackName);
+        Assert.Equal(Colour.White, data.MyTurn);
+        Assert.Equal(TimeSpan.FromMinutes(10), data.AllotedTime);
+        Assert.Equal(TimeSpan.FromSeconds(10), data.ByoyomiTime);
+        Assert.Equal(Colour.White, data.StartBoard.Turn);
+        Assert.Equal(Piece.Pawn, data.StartBoard[7, 6]);
+
+        // 盤面が途中までしかない局面は受け付けません。
+        var broken = new CsaGameData();
+        Assert.True(broken.TryParseCommand("BEGIN Position"));
+        Assert.True(broken.TryParseCommand("P1-KY-KE-GI-KI-OU-KI-GI-KE-KY"));
+        Assert.False(broken.TryParseCommand("END Position"));
     }
 
     [Fact]
