@@ -1,4 +1,5 @@
 using System.Text;
+using Ragnarok.Utility;
 using WhaleLibrary.File.Csa;
 
 namespace WhaleLibrary.Core;
@@ -141,14 +142,9 @@ public static class BoardExtension
             from kind in new[] { Piece.Rook, Piece.Bishop, Piece.Gold, Piece.Silver, Piece.Knight, Piece.Lance, Piece.Pawn }
             let count = board.GetHand(PieceUtil.With(kind, colour))
             where count > 0
-            select LiteralMove.PieceNames[(int)kind] + (count > 1 ? ToKanjiNumber(count) : "");
+            select LiteralMove.PieceNames[(int)kind] + (count > 1 ? IntConverter.Convert(NumberType.KanjiWideNumber, count) : "");
         var text = string.Join("　", items);
         return text.Length > 0 ? text + "　" : "なし";
-    }
-
-    private static string ToKanjiNumber(int n)
-    {
-        return (n >= 10 ? "十" : "") + (n % 10 > 0 ? LiteralMove.RankChars[n % 10 - 1].ToString() : "");
     }
 
     /// <summary>
