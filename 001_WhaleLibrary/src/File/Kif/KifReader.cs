@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Ragnarok.Utility;
 using WhaleLibrary.Core;
 using WhaleLibrary.Model;
 
@@ -45,7 +46,7 @@ public sealed class KifReader : IKifuReader
     /// 持駒の枚数の漢数字です(添字が枚数)。
     /// </summary>
     private static readonly string[] Numbers = Enumerable.Range(0, 19)
-        .Select(n => (n >= 10 ? "十" : "") + (n % 10 > 0 ? LiteralMove.RankChars[n % 10 - 1].ToString() : ""))
+        .Select(n => n == 0 ? "" : IntConverter.Convert(NumberType.KanjiWideNumber, n))
         .ToArray();
 
     /// <summary>
