@@ -247,7 +247,7 @@ namespace WhaleLibrary
 				// Gathering the info and writing the file are both inside the try. Any failure is
 				// only logged, so the caller is never told.
 				var openGLIngo = Misc.ShowAnalyze();
-				File.WriteAllText(path, openGLIngo);
+				System.IO.File.WriteAllText(path, openGLIngo);
 			}
 			catch (Exception ex)
 			{
