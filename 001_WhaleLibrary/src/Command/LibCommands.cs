@@ -11,7 +11,6 @@ using System.Diagnostics;
 using System.IO;
 using WhaleLibrary.Usi;
 using WhaleLibrary.Usi.Engine;
-using WhaleLibrary.Usi.Result;
 using WhaleLibrary.View.Control;
 using WhaleLibrary.ViewModel;
 using WhaleLibrary.File;

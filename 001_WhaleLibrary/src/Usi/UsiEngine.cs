@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Timer = System.Threading.Timer;
 using Ragnarok;
 using Ragnarok.ObjectModel;
 using Ragnarok.Utility;

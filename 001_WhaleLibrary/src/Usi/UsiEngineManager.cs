@@ -3,7 +3,6 @@ using Ragnarok.Forms;
 using Ragnarok.ObjectModel;
 using System;
 using System.Threading;
-using WhaleLibrary.Usi.Set;
 
 namespace WhaleLibrary.Usi;
 
