@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Ragnarok;
 using Ragnarok.Extra.Effect;
 using WhaleLibrary.Core;
 using WhaleLibrary.View.OpenGL;
@@ -67,35 +68,35 @@ public sealed class EffectManager :
 			? (this.EffectFlag | flag)
 			: (this.EffectFlag & ~flag);
 
-	[Ragnarok.ObjectModel.DependOn("EffectFlags")]
+	[Ragnarok.ObjectModel.DependOn("EffectFlag")]
 	public bool UsePrevSquareEffect
 	{
 		get => this.HasEffectFlag(EffectFlags.PrevSquare);
 		set => this.SetEffectFlag(EffectFlags.PrevSquare, value);
 	}
 
-	[Ragnarok.ObjectModel.DependOn("EffectFlags")]
+	[Ragnarok.ObjectModel.DependOn("EffectFlag")]
 	public bool UseMovableSquareEffect
 	{
 		get => this.HasEffectFlag(EffectFlags.MovableSquare);
 		set => this.SetEffectFlag(EffectFlags.MovableSquare, value);
 	}
 
-	[Ragnarok.ObjectModel.DependOn("EffectFlags")]
+	[Ragnarok.ObjectModel.DependOn("EffectFlag")]
 	public bool UseTebanEffect
 	{
 		get => this.HasEffectFlag(EffectFlags.Teban);
 		set => this.SetEffectFlag(EffectFlags.Teban, value);
 	}
 
-	[Ragnarok.ObjectModel.DependOn("EffectFlags")]
+	[Ragnarok.ObjectModel.DependOn("EffectFlag")]
 	public bool UseMoveEffect
 	{
 		get => this.HasEffectFlag(EffectFlags.Move);
 		set => this.SetEffectFlag(EffectFlags.Move, value);
 	}
 
-	[Ragnarok.ObjectModel.DependOn("EffectFlags")]
+	[Ragnarok.ObjectModel.DependOn("EffectFlag")]
 	public bool UseCastleEffect
 	{
 		get => this.HasEffectFlag(EffectFlags.Castle);
@@ -191,7 +192,7 @@ public sealed class EffectManager :
 			? (this.BackgroundEffectFlag | flag)
 			: (this.BackgroundEffectFlag & ~flag);
 
-	[Ragnarok.ObjectModel.DependOn("BackgroundEffectFlags")]
+	[Ragnarok.ObjectModel.DependOn("BackgroundEffectFlag")]
 	public bool UseWhaleBackgroundEffect
 	{
 		get => this.HasBackgroundEffectFlag(BackgroundEffectFlags.WhaleBackground);

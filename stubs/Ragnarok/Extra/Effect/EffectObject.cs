@@ -1,6 +1,7 @@
 // Stand-in for the Ragnarok library (the maker's own, not available): effect objects.
 // The effect renderer is not rebuilt: an effect lives its time and draws nothing.
 using System;
+using System.Collections.Generic;
 
 namespace Ragnarok.Extra.Effect
 {
@@ -18,6 +19,11 @@ namespace Ragnarok.Extra.Effect
         /// エフェクトの寿命を取得または設定します。nullなら外されるまで残ります。
         /// </summary>
         public TimeSpan? Duration { get; set; }
+
+        /// <summary>
+        /// エフェクトに渡された引数を名前ごとに取得または設定します。
+        /// </summary>
+        public IReadOnlyDictionary<string, object?> Arguments { get; set; } = new Dictionary<string, object?>();
 
         /// <summary>
         /// 開始からの経過時間を取得します。
