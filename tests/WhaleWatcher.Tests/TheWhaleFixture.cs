@@ -22,7 +22,9 @@ public sealed class TheWhaleFixture : IDisposable
                 control = new Control();
                 control.CreateControl();
                 _ = control.Handle;
-                TheWhale.Initialize(new SettingsBase(), new EngineSettingsBase());
+                var engineSettings = new EngineSettingsBase();
+                engineSettings.Reload();
+                TheWhale.Initialize(new SettingsBase(), engineSettings);
             }
             catch (Exception ex)
             {

@@ -17,7 +17,7 @@ namespace WhaleLibrary.View.OpenGL;
 /// 駒画像は横8×縦4に駒を並べたもので、横は歩・香・桂・銀・金・角・飛・玉、
 /// 縦は手前向きの駒、その成駒、向こう向きの駒、その成駒の順です。
 /// </remarks>
-public sealed class GLShogiElement : GLElement
+public class GLShogiElement : GLElement
 {
 	private const double DesignWidth = 640;
 	private const double DesignHeight = 360;
@@ -119,7 +119,7 @@ public sealed class GLShogiElement : GLElement
 
 	public SizeF SquareSize => new(BoardSquareBounds.Width / 9, BoardSquareBounds.Height / 9);
 
-	public void AddEffect(EffectObject effect) => this.effects.Add(effect);
+	public virtual void AddEffect(EffectObject effect) => this.effects.Add(effect);
 
 	public void RemoveEffect(EffectObject effect) => this.effects.Remove(effect);
 
