@@ -11,7 +11,6 @@ using System.Diagnostics;
 using System.IO;
 using WhaleLibrary.Usi;
 using WhaleLibrary.Usi.Engine;
-using WhaleLibrary.View.Control;
 using WhaleLibrary.ViewModel;
 using WhaleLibrary.File;
 using WhaleLibrary.View.Dialog;
@@ -418,7 +417,7 @@ namespace WhaleLibrary.Command
                 // 返還に失敗する可能性がる処理から実施する
                 var oldTree = TheWhale.NodeTree;
                 // ヘッダーの情報を上書きコピーする
-                oldTree.Header.CopyFrom(newTree.Header);
+                oldTree.Header.Overwrite(newTree.Header);
 
                 // ルートノードを一旦解除する
                 // → 棋譜ファイルに含まれる棋譜ツリーを構築する
@@ -870,7 +869,7 @@ namespace WhaleLibrary.Command
             if (!CanUndo) return;
 
             // 無制限に 1 手ずつ戻し続ける
-            var ap = AutoPlay.CreateForUndo(TheWhale.NodeTree.Board, autoPlayCount: -1);
+            var ap = AutoPlay.CreateForUndo(TheWhale.NodeTree.Board, maxMoveCount: -1);
             TheWhale.AutoPlayManager.AddAutoPlay(ap);
         }
 
@@ -893,7 +892,7 @@ namespace WhaleLibrary.Command
             }
 
             // 子の数だけ繰り返し進める
-            var ap = AutoPlay.CreateForRedo(tree.Board, autoPlayCount: -1);
+            var ap = AutoPlay.CreateForRedo(tree.Board, maxMoveCount: -1);
             TheWhale.AutoPlayManager.AddAutoPlay(ap);
         }
 
