@@ -38,7 +38,6 @@ namespace WhaleLibrary.View
             tree = model.NodeTree;
             tree.ViewBoardChanged += kifuList_KifuListUpdated;
             tree.NodeTreeChanged += kifuList_KifuListUpdated;
-            tree.AddPropertyChangedHandler("CurrNode", tree_CurrNodeUpdated);
 
             kifuListView.SelectedIndexChanged += kifuListBox_SelectedIndexChanged;
             kifuListView.MouseDown += kifuListBox_MouseDown;
@@ -48,50 +47,13 @@ namespace WhaleLibrary.View
             ViewUtil.LoadLocationAndSize(this, model.Settings, bindings, "AS_KifuFormOpened", "AS_KifuFormLocation", "AS_KifuFormSize");
 
             KifuListUpdated();
-            CurrNodeUpdated();
         }
 
         protected override void OnHandleDestroyed(EventArgs e)
         {
             tree.ViewBoardChanged -= kifuList_KifuListUpdated;
             tree.NodeTreeChanged -= kifuList_KifuListUpdated;
-            tree.RemovePropertyChangedHandler("CurrNode", tree_CurrNodeUpdated);
             base.OnHandleDestroyed(e);
-        }
-
-        private void tree_CurrNodeUpdated(object sender, PropertyChangedEventArgs e)
-        {
-            CurrNodeUpdated();
-        }
-
-        private void CurrNodeUpdated()
-        {
-            this.UIProcess(() =>
-            {
-                MoveNode currNode = tree.CurrNode;
-                if (currNode == null)
-                {
-                    return;
-                }
-                // The blank entry added when there are PV lines separates them from the node's own
-                // comments; with no PVs the comments start at the top.
-                var comments = currNode.PVInfoList.Where(c => c != null).Select(c => PVListToComment(c));
-                if (comments.Any())
-                    comments = comments.Concat(new[]{Environment.NewLine});
-
-                this.commentTextBox.Text = string.Join(Environment.NewLine, comments)
-                    + string.Join(Environment.NewLine, currNode.CommentList);
-            });
-        }
-
-        /// <summary>
-        /// Builds one comment line from a PV, e.g. a value of 120 with moves "76歩" and "34歩" gives
-        /// "* 120 76歩34歩".
-        /// </summary>
-        private string PVListToComment(PVInfo pv)
-        {
-            var rasen = string.Join("", pv.MoveList.Select(c => c.ToString()));
-            return string.Format("* {0} {1}", pv.Value, rasen);
         }
 
         /// <summary>

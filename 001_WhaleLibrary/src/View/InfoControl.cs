@@ -5,56 +5,53 @@ namespace WhaleLibrary.View
     using System.Windows.Forms;
     using Ragnarok.Forms;
     using Ragnarok.Forms.Bindings;
-    using Ragnarok.Shogi;
+    using WhaleLibrary.Core;
+    using WhaleLibrary.Model;
     using WhaleLibrary.Usi;
     using WhaleLibrary.View.Controls;
     using WhaleLibrary.ViewModel;
 
-    public class InfoForm : Form
+    public class InfoControl : UserControl
     {
-        private readonly BindingsCollection bindings;
-        private readonly InfoFormViewModel model;
+        private readonly GameModel model;
         private IContainer components;
         private SplitContainer gameSplitContainer;
         private ThinkControl blackThinkControl;
         private ThinkControl whiteThinkControl;
 
-        public InfoForm(InfoFormViewModel model)
+        public InfoControl()
         {
             this.InitializeComponent();
-            ViewUtil.InitializeForm(this);
-            bindings = new BindingsCollection(this);
-            this.model = model;
+            this.model = TheWhale.GameModel;
             // Change events may come from other threads, so the update is marshalled onto the UI
             // thread.
-            this.model.GameModel.AddPropertyChangedHandler("BlackEngine",
-                (_, __) => this.UIProcess(() => OnEngineChanged(BWType.Black)));
-            this.model.GameModel.AddPropertyChangedHandler("WhiteEngine",
-                (_, __) => this.UIProcess(() => OnEngineChanged(BWType.White)));
-            ViewUtil.LoadLocationAndSize(this, model.Settings, bindings, "AS_InfoFormOpened", "AS_InfoFormLocation", "AS_InfoFormSize");
+            this.model.AddPropertyChangedHandler("BlackEngine",
+                (_, __) => this.UIProcess(() => OnEngineChanged(Colour.Black)));
+            this.model.AddPropertyChangedHandler("WhiteEngine",
+                (_, __) => this.UIProcess(() => OnEngineChanged(Colour.White)));
 
             // Run once for each side so the layout and bindings match the engines already set
             // before any change event arrives.
-            OnEngineChanged(BWType.Black);
-            OnEngineChanged(BWType.White);
+            OnEngineChanged(Colour.Black);
+            OnEngineChanged(Colour.White);
         }
 
         /// <summary>
         /// Both sides' engines are read each time, because a change on one side can change which
         /// panels are shown.
         /// </summary>
-        private void OnEngineChanged(BWType turn)
+        private void OnEngineChanged(Colour turn)
         {
-            var blackEngine = this.model.GameModel.BlackEngine;
-            var whiteEngine = this.model.GameModel.WhiteEngine;
+            var blackEngine = this.model.BlackEngine;
+            var whiteEngine = this.model.WhiteEngine;
 
             UpdateLayout(blackEngine, whiteEngine);
 
-            if (turn == BWType.Black)
+            if (turn == Colour.Black)
             {
                 UpdateEngine(blackEngine, turn);
             }
-            else if (turn == BWType.White)
+            else if (turn == Colour.White)
             {
                 UpdateEngine(whiteEngine, turn);
             }
@@ -62,7 +59,7 @@ namespace WhaleLibrary.View
 
         /// <summary>
         /// A panel is shown only for a side played by a computer engine; with no computer on either
-        /// side, the second panel follows DefaultIsSingle.
+        /// side, both panels are shown.
         /// </summary>
         private void UpdateLayout(UsiEngine bengine, UsiEngine wengine)
         {
@@ -77,7 +74,7 @@ namespace WhaleLibrary.View
             else if (!isBlackComputer && !isWhiteComputer)
             {
                 this.gameSplitContainer.Panel1Collapsed = false;
-                this.gameSplitContainer.Panel2Collapsed = this.model.DefaultIsSingle;
+                this.gameSplitContainer.Panel2Collapsed = false;
             }
             else if (isBlackComputer)
             {
@@ -91,9 +88,9 @@ namespace WhaleLibrary.View
             }
         }
 
-        private void UpdateEngine(UsiEngine engine, BWType turn)
+        private void UpdateEngine(UsiEngine engine, Colour turn)
         {
-            var control = (turn == BWType.Black ? this.blackThinkControl : this.whiteThinkControl);
+            var control = (turn == Colour.Black ? this.blackThinkControl : this.whiteThinkControl);
             control.BindEngine(engine);
         }
 
@@ -126,13 +123,13 @@ namespace WhaleLibrary.View
             this.gameSplitContainer.Size = new Size(720, 261);
             this.gameSplitContainer.SplitterDistance = 0x83;
             this.gameSplitContainer.TabIndex = 3;
-            this.blackThinkControl.BWType = BWType.Black;
+            this.blackThinkControl.Colour = Colour.Black;
             this.blackThinkControl.Dock = DockStyle.Fill;
             this.blackThinkControl.Location = new Point(0, 0);
             this.blackThinkControl.Name = "blackThinkControl";
             this.blackThinkControl.Size = new Size(720, 0x83);
             this.blackThinkControl.TabIndex = 8;
-            this.whiteThinkControl.BWType = BWType.White;
+            this.whiteThinkControl.Colour = Colour.White;
             this.whiteThinkControl.Dock = DockStyle.Fill;
             this.whiteThinkControl.Location = new Point(0, 0);
             this.whiteThinkControl.Name = "whiteThinkControl";
@@ -142,10 +139,7 @@ namespace WhaleLibrary.View
             this.AutoScaleMode = AutoScaleMode.Font;
             base.ClientSize = new Size(720, 0x105);
             base.Controls.Add(this.gameSplitContainer);
-            base.MaximizeBox = false;
-            base.MinimizeBox = false;
-            base.Name = "InfoForm";
-            base.ShowInTaskbar = false;
+            base.Name = "InfoControl";
             this.Text = "情報ウィンドウ";
             this.gameSplitContainer.Panel1.ResumeLayout(false);
             this.gameSplitContainer.Panel2.ResumeLayout(false);
