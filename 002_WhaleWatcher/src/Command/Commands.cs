@@ -574,7 +574,7 @@ namespace WhaleWatcher.Command
     /// メニューにコマンドを紐付ける。
     /// </summary>
     /// <param name="items">紐付けるメニュー項目</param>
-    public static void BindMenuCommand(IEnumerable<ToolStripItem> items)
+    public static void BindMenuCommand(this IEnumerable<ToolStripItem> items)
     {
       // A null menu list is ignored instead of raising, so no menu items get bound.
       if (items == null)

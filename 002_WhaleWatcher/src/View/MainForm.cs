@@ -15,6 +15,7 @@ using Ragnarok.Forms.Controls;
 using Ragnarok.Forms.Input;
 using Ragnarok.Forms.Utility;
 using Ragnarok.MathEx;
+using MathEx = Ragnarok.MathEx;
 using Ragnarok.Utility;
 
 using WhaleLibrary;
@@ -22,6 +23,7 @@ using WhaleLibrary.Model;
 using WhaleLibrary.View;
 using WhaleLibrary.Effect;
 using WhaleLibrary.Command;
+using WhaleLibrary.File;
 using WhaleLibrary.View.OpenGL;
 using WhaleLibrary.ViewModel;
 
@@ -156,7 +158,7 @@ namespace WhaleWatcher.View
 
 			// Starts the forced-render clock, so FrameTick's once-per-second rule counts from
 			// construction.
-			this.prevRenderTick = Environment.TickCount64;
+			this.prevRenderTick = Environment.TickCount;
 			stopwatch.Start();
 		}
 
@@ -321,7 +323,7 @@ namespace WhaleWatcher.View
 				BindingMode.OneWay);
 			this.bindings.Add(this.lastMoveToolStripTextBox, nameof(lastMoveToolStripTextBox.Text),
 				tree, nameof(tree.CurrNode), BindingMode.OneWay,
-				(_, __) => { }, (_, v) => (v as MoveNode)?.MoveToLiteralMove()?.ToString() ?? string.Empty);
+				(_, __) => { }, (_, v) => (v as MoveNode)?.GetLiteralMove(false)?.ToString() ?? string.Empty);
 
 			if (TheApp.DesignViewModel != null)
 			{
@@ -527,7 +529,7 @@ namespace WhaleWatcher.View
 			var elapsedTime = MathUtil.Min(e.ElapsedTime, TimeSpan.FromMilliseconds(50));
 			DoEnterFrame(elapsedTime);
 
-			long tick = Environment.TickCount64;
+			long tick = Environment.TickCount;
 
 			// Skipped frames are not rendered, except that a render is forced once at least 1000
 			// ms have passed since the last one.
