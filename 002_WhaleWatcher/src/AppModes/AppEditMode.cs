@@ -64,7 +64,7 @@ return false;
 }
 if (!board.Validate())
 {
-DialogUtil.ShowError("局面にエラーが含まれているため、検討モードを終了できません ((+_+))");
+DialogUtil.ShowError("局面にエラーが含まれているため、局面編集モードを終了できません ((+_+))");
 return false;
 }
 return true;

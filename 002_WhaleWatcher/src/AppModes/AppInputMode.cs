@@ -106,7 +106,8 @@ namespace WhaleWatcher.AppModes
                 {
                     nodeTree.RemoveNode(plyNode);
                 }
-                KifuWriter.SaveFile(filePath, nodeTree);
+                using var writer = new StreamWriter(filePath, false, Ragnarok.Util.SJisEncoding);
+                KifuWriter.Save(writer, nodeTree, KifuWriter.GetFormat(filePath));
             }
             catch (Exception ex)
             {
