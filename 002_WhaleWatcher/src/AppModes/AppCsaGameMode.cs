@@ -388,8 +388,8 @@ return;
 var result = ParseGameResult(literal);
 if (result != GameResult.Unknown)
 {
-// The server's result is always given from the engine's side.
-this.OnGameOver(this.EngineTurn, result, this.gameReason);
+// The server's result is always given from the engine's side; OnGameOver takes it from the side to move.
+this.OnGameOver(this.CurrTurn, this.CurrTurn == this.EngineTurn ? result : result.Flip(), this.gameReason);
 }
 }
 }
@@ -505,5 +505,12 @@ ModeUtil.OnError(message);
 protected override void OnQueryCommand(CanExecuteRelayEventArgs e)
 {
 var isBusy = TheWhale.MainViewModel.IsBusy;
+// The toolbar shows 投了 and 終了 in this mode: resigning is sent on the engine's turn, stopping leaves the mode.
+if (e.Command == Commands.Resign) { e.CanExecute = !isBusy && this.CurrTurn == this.EngineTurn; }
+else if (e.Command == Commands.StopMode) { e.CanExecute = !isBusy; }
+}
+public override void OnResign()
+{
+this.csaClient?.SendCommand("%TORYO");
 }
 }
