@@ -13,15 +13,15 @@ namespace WhaleWatcher.ViewModel;
 /// Represents the design settings.
 /// </summary>
 [Serializable]
-public sealed class DesignSettings : FormsSettingsBase
+public sealed partial class DesignViewModel : FormsSettingsBase
 {
 
     #region Constructor
 
     /// <summary>
-    /// Initializes a new instance of the <see cref="DesignSettings"/> class.
+    /// Initializes a new instance of the <see cref="DesignViewModel"/> class.
     /// </summary>
-    public DesignSettings()
+    public DesignViewModel()
     {
         // The settings are stored under this file name, separate from other settings files, so
         // changing it makes existing layouts stop loading and every value falls back to its

@@ -48,12 +48,9 @@ namespace Ragnarok.OpenGL
             {
                 attributes.SetColorMatrix(new ColorMatrix { Matrix33 = (float)opacity });
             }
-            var rect = Scale(dest);
-            var points = new[]
-            {
-                rect.Location, new PointF(rect.Right, rect.Top), new PointF(rect.Left, rect.Bottom),
-            };
-            Target.DrawImage(GetTexture(bitmap), points, source, GraphicsUnit.Pixel, attributes);
+            // 描画先は矩形で渡します(libgdiplusは3点で渡すと、元画像の左上が原点でないときに大きさを誤ります)。
+            Target.DrawImage(GetTexture(bitmap), Rectangle.Round(Scale(dest)),
+                source.X, source.Y, source.Width, source.Height, GraphicsUnit.Pixel, attributes);
         }
 
         /// <summary>
