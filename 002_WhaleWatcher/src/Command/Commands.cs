@@ -13,7 +13,6 @@ using WhaleWatcher.AppModes;
 using WhaleWatcher.Model;
 using WhaleWatcher.View;
 using WhaleWatcher.View.Dialog;
-using WhaleWatcher.View.Parts;
 using WhaleWatcher.ViewModel;
 
 namespace WhaleWatcher.Command
