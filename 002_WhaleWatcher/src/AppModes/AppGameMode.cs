@@ -358,7 +358,7 @@ namespace WhaleWatcher.AppModes
                 WhiteTotalTime = wtimedata.GetAllotedRemainingTime(),
                 Byoyomi = engine.MyTurn == Colour.Black ?
                     btimedata.GetByoyomiTime(true) : wtimedata.GetByoyomiTime(true),
-                HasTimeout = CurrEngine.IsPlayer ?
+                HasTimeout = engine.IsPlayer ?
                     isPlayerTimeoutAsLose : isComputerTimeoutAsLose,
             };
 
@@ -385,7 +385,7 @@ namespace WhaleWatcher.AppModes
                 var engine = (UsiEngine)sender;
                 var timeManager = TheWhale.TimeManager;
                 timeManager.StopThinkingTime();
-                if (timeManager.ActiveTimeData.GetRemainingTime() <= TimeSpan.Zero &&
+                if (timeManager.GetTimeData(engine.MyTurn).GetRemainingTime() <= TimeSpan.Zero &&
                     EngineIsTimeoutAsLose(engine))
                 {
                     OnGameOver(CurrBoard.Turn, GameResult.Lose, GameReason.TimeUp);
@@ -467,6 +467,7 @@ namespace WhaleWatcher.AppModes
         }
         private void GameOverEngines(GameResult result)
         {
+            TheWhale.TimeManager.StopThinkingTime();
             // The result is from the side to move's view, so the opponent gets the flipped result.
             if (CurrBoard.Turn == Colour.Black)
             {
@@ -543,6 +544,8 @@ namespace WhaleWatcher.AppModes
         {
             if (!CurrEngine.IsPlayer)
                 throw new InvalidOperationException("人間の手番でないとその操作はできません。");
+            if (TheWhale.NodeTree.CurrNode.Parent?.Move == null)
+                throw new InvalidOperationException("待ったできる指し手がありません。");
             CurrEngine.StopThink((_, __) => OnEngineStopped());
         }
         private void OnEngineStopped()
