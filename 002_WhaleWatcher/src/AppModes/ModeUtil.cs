@@ -94,7 +94,7 @@ public static class ModeUtil
     /// </summary>
     /// <param name="turn">結果を見る側の手番</param>
     /// <param name="result"><paramref name="turn"/>から見た結果</param>
-    /// <param name="nextMode">次のモード。nullならモードを終了します。</param>
+    /// <param name="nextMode">次のモード。nullならモードを終了します。続けて始める対局では保存を尋ねません。</param>
     public static void OnGameOver(Colour turn, GameResult result, GameReason reason, string message,
         AppMode? nextMode = null)
     {
@@ -108,7 +108,7 @@ public static class ModeUtil
             }
             if (!string.IsNullOrEmpty(message))
                 DialogUtil.Show(TheWhale.MainWindow, message, "対局終了", MessageBoxButtons.OK);
-            AppMode.NextMode(nextMode, false);
+            AppMode.NextMode(nextMode, true);
         });
     }
 }
