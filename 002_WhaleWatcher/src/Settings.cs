@@ -172,6 +172,16 @@ public class Settings : SettingsBase
         set { SetValue("WD_KifuUrl", value); }
     }
 
+    /// <summary>
+    /// 中継棋譜一覧(JSON)の取得先です。
+    /// </summary>
+    [DefaultValue("")]
+    public string WD_LiveKifuListUrl
+    {
+        get { return GetValue<string>("WD_LiveKifuListUrl"); }
+        set { SetValue("WD_LiveKifuListUrl", value); }
+    }
+
     [DefaultValue(30)]
     public int WD_WatchIntervalSeconds
     {
