@@ -62,6 +62,7 @@ namespace WhaleWatcher.AppModes
 		private readonly object stopListLock = new();
 		private readonly bool[] stopList;
 		private readonly AnalyzeViewModel model;
+		private readonly List<UsiEngine> engineList = new();
 		private List<UsiPriorityReport> reportList; // SigleModeのときのエンジンごとの読み筋
 		private bool analyzeStarted;
 
@@ -74,7 +75,7 @@ namespace WhaleWatcher.AppModes
 		/// </summary>
 		protected AppAnalyzeModeBase(AppModeType mode, IEnumerable<UsiEngine> engines) : base(mode)
 		{
-			if (engines == null || !engines.Any())
+			if (engines == null || !engines.Any(e => e is not UsiNullEngine))
 			throw new WhaleWatcherException("検討用のエンジンが正しくありません。");
 
 			model = TheWhale.AnalyzeViewModel;
@@ -87,19 +88,19 @@ namespace WhaleWatcher.AppModes
 			{
 				(engine, i) =>
 				{
-					// Null engines are skipped without being added, so indexes may no longer match
-					// EngineList positions.
+					// Null engines are skipped without being added.
 					if (engine is UsiNullEngine)
 						return;
 
 					if (engine is UsiComputerEngine)
 					{
-						// The index is captured so reports can be placed by the engine's position
-						// in the given list.
+						// The index is captured so reports are placed by the engine's position in
+						// EngineList.
+						i = engineList.Count;
 						engine.ThinkReportChanged += (_, __) => engine_ThinkReportChanged(i, __);
 						engine.Disconnected += engine_Disconnected;
 
-						EngineList.Add(engine);
+						engineList.Add(engine);
 						return;
 					}
 
@@ -318,6 +319,8 @@ namespace WhaleWatcher.AppModes
 		protected override void OnModeSetup()
 		{
 			base.OnModeSetup();
+			// The previous mode has been disposed by now, and it cleared the shared list.
+			EngineList = engineList;
 
 			// 局面の矢印を表示するモードのときtrue
 			TheWhale.MoveArrowViewModel.CanArrowVisibleMode = true;
@@ -358,7 +361,7 @@ namespace WhaleWatcher.AppModes
 					model.AddPropertyChangedHandler(nameof(AnalyzeViewModel.MultiPVCount), (_, __) =>
 					{
 						// 検討エンジンのMultiPVが変更された
-						StartAnalyze(AnalyzeNode, force: true);
+						if (AnalyzeNode != null) StartAnalyze(AnalyzeNode, force: true);
 					});
 				}
 				else
@@ -502,8 +505,8 @@ namespace WhaleWatcher.AppModes
 					if (stopList[index]) return;
 
 					stopList[index] = true;
-					// The board is copied now, while AnalyzeNode still points at the position
-					// being requested, because the restart happens later in the stop callback.
+					// The board is copied now, for a restart after the mode has let go of
+					// AnalyzeNode; otherwise the restart takes the node requested last.
 					Board b = AnalyzeNode.Board.Clone(false);
 					EngineList[index].StopThink((_, __) =>
 					{
@@ -531,7 +534,7 @@ namespace WhaleWatcher.AppModes
 
 				if (restart)
 				{
-					engine.StartThinkInfinite(board, (_, e) =>
+					engine.StartThinkInfinite(AnalyzeNode?.Board.Clone(false) ?? board, (_, e) =>
 					{
 						OnThinkEnd(index, e);
 					});

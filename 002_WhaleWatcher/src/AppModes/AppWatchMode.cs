@@ -11,13 +11,9 @@ using Ragnarok.Forms;
 using Ragnarok.Forms.Input;
 using Ragnarok.ObjectModel;
 using WhaleLibrary;
-using WhaleLibrary.Authenticator;
 using WhaleLibrary.Command;
-using WhaleLibrary.Command.Analyze;
 using WhaleLibrary.Core;
-using WhaleLibrary.Extra;
 using WhaleLibrary.Model;
-using WhaleLibrary.Player;
 using WhaleLibrary.Usi;
 using WhaleLibrary.ViewModel;
 using WhaleWatcher.ViewModel;
@@ -79,7 +75,7 @@ namespace WhaleWatcher.AppModes
     {
       lock (syncObject) {
         var mainModel = TheWhale.MainViewModel;
-        mainModel.EditMode = (IsStudying) ? EditMode.Edit : EditMode.Play;
+        mainModel.EditMode = EditMode.Play;
         mainModel.CanMakeMoveByGui = IsStudying;
         if (!IsStudying) {
           var tree = TheWhale.NodeTree;
@@ -229,13 +225,13 @@ namespace WhaleWatcher.AppModes
                 FormsUtil.UIProcess(() => {
                   DialogUtil.Show("この対局はすでに終了しています。");
                   if (model.IsModeAutoEnd) {
-                    StopMode();
+                    OnStopMode();
                   }
 
                   return;
                 });
                 // Leaves the loop for good, so a game found finished on the first merge is never
-                // polled again. The dialog and any StopMode call run on the UI thread.
+                // polled again. The dialog and any OnStopMode call run on the UI thread.
                 break;
               }
 
