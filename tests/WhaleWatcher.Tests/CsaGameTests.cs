@@ -285,7 +285,7 @@ public sealed class CsaGameTests : IDisposable
         Assert.Equal(blacksResult, black.ReadUntil(l => l is "#WIN" or "#LOSE" or "#CENSORED"));
 
         Assert.NotEmpty(AwaitMessageBox());
-        Until(() => AppMode.Current == null);
+        Until(() => AppMode.CurrentType == AppModeType.None);
         var last = LastMove()!;
         Assert.Equal(expected, last.SpecialMoveType);
         Assert.Equal(TheWhale.NodeTree.Board!.Turn, last.Colour);
