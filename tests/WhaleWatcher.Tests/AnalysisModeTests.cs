@@ -289,6 +289,11 @@ public class AnalysisModeTests
                     Assert.Same(tip, tree.CurrNode);
                     Assert.Single(third.Children);
                 });
+
+                // 観戦をやめると時計も止まります。
+                Assert.NotEqual(Colour.None, TheWhale.TimeManager.ActiveTurn);
+                fixture.Invoke(() => AppMode.NextMode(null, true));
+                Assert.Equal(Colour.None, TheWhale.TimeManager.ActiveTurn);
             });
         }
         finally

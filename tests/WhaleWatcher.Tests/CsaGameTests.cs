@@ -286,6 +286,8 @@ public sealed class CsaGameTests : IDisposable
 
         Assert.NotEmpty(AwaitMessageBox());
         Until(() => AppMode.CurrentType == AppModeType.None);
+        // The clock stops with the game.
+        Assert.Equal(Colour.None, TheWhale.TimeManager.ActiveTurn);
         var last = LastMove()!;
         Assert.Equal(expected, last.SpecialMoveType);
         Assert.Equal(TheWhale.NodeTree.Board!.Turn, last.Colour);

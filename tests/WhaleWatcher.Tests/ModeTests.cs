@@ -256,6 +256,27 @@ public sealed class ModeTests : IDisposable
     }
 
     [Fact]
+    public void ReturnToMainFollowsTheCurrentMove()
+    {
+        using var button = new ToolStripButton { Tag = "ReturnToMain" };
+        var tree = TheWhale.NodeTree;
+        fixture.Invoke(() =>
+        {
+            new ToolStripItem[] { button }.BindMenuCommand();
+            tree.DoMove(M(Piece.Pawn, 77, 76));
+            Assert.False(button.Enabled);
+
+            // A second first move is a branch off the main line.
+            tree.SetCurrNode(tree.RootNode!);
+            tree.DoMove(M(Piece.Pawn, 27, 26));
+            Assert.True(button.Enabled);
+
+            tree.SetCurrNode(tree.RootNode!.Children[0]);
+            Assert.False(button.Enabled);
+        });
+    }
+
+    [Fact]
     public void AnErrorInAModeLeavesItAndReportsIt()
     {
         fixture.Invoke(() => Run(Commands.StartEditMode));

@@ -44,6 +44,10 @@ namespace WhaleLibrary.View
 						this.lineListBox.Items.RemoveAt(0);
 				}
 				this.lineListBox.Items.AddRange(e.AddedLines!.ToArray());
+				// 自前で描くリストは行の幅を測らないので、横スクロールの幅は追加された行だけで広げます。
+				this.lineListBox.HorizontalExtent = e.AddedLines!
+					.Select(x => TextRenderer.MeasureText(x, this.lineListBox.Font).Width)
+					.Append(this.lineListBox.HorizontalExtent).Max();
 				this.lineListBox.TopIndex = this.lineListBox.Items.Count - 1;
 				this.lineListBox.EndUpdate();
 			});
@@ -67,6 +71,14 @@ namespace WhaleLibrary.View
 			// lineListBox
 			//
 			this.lineListBox.BorderStyle = BorderStyle.None;
+			// 通常の描画では行が増えるたびに全行の幅を測り直し、USIの行が多いとUIが止まるため自前で描きます。
+			this.lineListBox.DrawMode = DrawMode.OwnerDrawFixed;
+			this.lineListBox.DrawItem += (_, e) =>
+			{
+				e.DrawBackground();
+				if (e.Index >= 0)
+					TextRenderer.DrawText(e.Graphics, (string)this.lineListBox.Items[e.Index], e.Font, e.Bounds.Location, e.ForeColor, TextFormatFlags.NoPrefix);
+			};
 			this.lineListBox.Dock = DockStyle.Fill;
 			this.lineListBox.HorizontalScrollbar = true;
 			this.lineListBox.IntegralHeight = false;

@@ -453,6 +453,7 @@ return GameResult.Unknown;
 }
 private void GameOverEngines(GameResult result)
 {
+TheWhale.TimeManager.StopThinkingTime();
 // The result is given from the point of view of the side to move, so it is flipped when the
 // opponent is to move.
 if (this.CurrTurn == this.EngineTurn)

@@ -122,6 +122,8 @@ namespace WhaleWatcher.AppModes
           watchThread.Join();
           watchThread = null;
         }
+        // 観戦をやめたら時計も止めます。
+        TheWhale.TimeManager.StopThinkingTime();
       }
 
       base.OnDisposed(disposing);

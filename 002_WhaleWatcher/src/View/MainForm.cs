@@ -1487,7 +1487,7 @@ namespace WhaleWatcher.View
 			this.toolStripButton3.Size = new System.Drawing.Size(92, 32);
 			this.toolStripButton3.Tag = "OpenLookbackDialog";
 			this.toolStripButton3.Text = "棋譜解析";
-			this.toolStripButton3.ToolTipText = "対局の観戦を開始します。";
+			this.toolStripButton3.ToolTipText = "棋譜解析を開始します。";
 			// 
 			// inputToolStripButton
 			// 
