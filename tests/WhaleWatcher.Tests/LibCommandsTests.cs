@@ -131,6 +131,21 @@ public sealed class LibCommandsTests : IDisposable
         Assert.EndsWith("先手番" + Environment.NewLine, bod);
     }
 
+    [Fact]
+    public void PasteKifuReadsAJapaneseRecordFromTheClipboard()
+    {
+        fixture.Invoke(() =>
+        {
+            LibCommands.SetTree(new MoveNodeTree(), askForSave: false);
+            Clipboard.SetText(Kif);
+            LibCommands.PasteKifu.Execute(null);
+        });
+
+        var tree = TheWhale.NodeTree;
+        Assert.Equal(("先手太郎", "後手花子"), (tree.Header.BlackName, tree.Header.WhiteName));
+        Assert.Equal(4, tree.VisitSelectedNodes().Count(e => e.Move != null));
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]

@@ -741,7 +741,7 @@ namespace WhaleLibrary.Command
         {
             // GetText returns an empty string, not null, when the clipboard holds no text. That
             // empty string is then handed to the parser.
-            LoadFromKifu(Clipboard.GetText(TextDataFormat.Text));
+            LoadFromKifu(Clipboard.GetText(TextDataFormat.UnicodeText));
 
         }
 
@@ -972,7 +972,9 @@ namespace WhaleLibrary.Command
         {
             try
             {
-                Application.Exit();
+                // Application.Exit does not raise the main window's Closed under Mono, so the
+                // window is closed and its state is saved there.
+                TheWhale.MainWindow.Close();
             }
             catch (Exception ex)
             {

@@ -46,6 +46,7 @@ namespace Ragnarok.Forms.Input
         }
 
         private static readonly List<CommandBinding> bindings = new List<CommandBinding>();
+        private static bool isIdleHooked;
 
         /// <summary>
         /// 実行できるときだけコマンドを実行します。
@@ -88,7 +89,8 @@ namespace Ragnarok.Forms.Input
 
         /// <summary>
         /// メニュー項目のクリックでコマンドを実行し、項目の有効・無効をコマンドの実行可否に合わせます。
-        /// 実行可否は<see cref="FormsUtil.InvalidateCommand"/>のときと、項目を含むドロップダウンが開くときに問い合わせます。
+        /// 実行可否は<see cref="FormsUtil.InvalidateCommand"/>のとき、項目を含むドロップダウンが開くときと、
+        /// UIスレッドが入力などの処理を終えて待機に入るときに問い合わせます。
         /// </summary>
         public static void AddCommandBinding(this ToolStripItem item, ICommand command, object? parameter)
         {
@@ -108,6 +110,12 @@ namespace Ragnarok.Forms.Input
             lock (bindings)
             {
                 bindings.Add(binding);
+                if (!isIdleHooked)
+                {
+                    // 局面の移動などで実行可否が変わっても、ツールバーの項目を押せる状態にします。
+                    isIdleHooked = true;
+                    Application.Idle += (_, __) => RequeryAll();
+                }
             }
             binding.Requery();
         }
