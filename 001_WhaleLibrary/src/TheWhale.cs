@@ -215,8 +215,6 @@ namespace WhaleLibrary
 			// real moves; undo steps, events with a null Move and special moves such as resign are
 			// skipped.
 			var nodeTree = (MoveNodeTree)sender;
-			// 戻る・進む、本譜に戻るなどの実行可否は現在の指し手で変わるので、問い合わせ直します。
-			FormsUtil.InvalidateCommand();
 
 			// SE再生
 			if (!e.IsUndo && e.Move != null && !e.Move.IsSpecialMove && TheWhale.SoundManager != null)

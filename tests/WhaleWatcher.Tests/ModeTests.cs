@@ -264,14 +264,17 @@ public sealed class ModeTests : IDisposable
         {
             new ToolStripItem[] { button }.BindMenuCommand();
             tree.DoMove(M(Piece.Pawn, 77, 76));
+            Application.RaiseIdle(EventArgs.Empty);
             Assert.False(button.Enabled);
 
             // A second first move is a branch off the main line.
             tree.SetCurrNode(tree.RootNode!);
             tree.DoMove(M(Piece.Pawn, 27, 26));
+            Application.RaiseIdle(EventArgs.Empty);
             Assert.True(button.Enabled);
 
             tree.SetCurrNode(tree.RootNode!.Children[0]);
+            Application.RaiseIdle(EventArgs.Empty);
             Assert.False(button.Enabled);
         });
     }
