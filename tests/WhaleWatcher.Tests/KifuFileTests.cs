@@ -14,6 +14,8 @@ public class KifuFileTests
     private const string Kif = @"# ---- 棋譜ファイル ----
 開始日時：2024/05/01 10:00:00
 棋戦：テスト棋戦
+場所：東京
+表題：第1局
 手合割：平手
 先手：先手太郎
 後手：後手花子
@@ -72,6 +74,25 @@ public class KifuFileTests
         var branch = main[2].Children[1].VisitSelectedNodes().ToList();
         Assert.Equal(new[] { "+6766FU", "-8384FU" }, Csa(branch));
         Assert.Equal(TimeSpan.FromSeconds(36), branch[0].TotalDuration);
+
+        // 反則勝ちは相手の反則負け、入玉勝ちは持将棋の宣言、七枚落ちは左右の銀のどちらかを落とします。
+        var illegal = Read("   1 ７六歩(77)\n   2 反則勝ち\n").RootNode!.VisitSelectedNodes().Last().Move!;
+        var declared = Read("   1 ７六歩(77)\n   2 入玉勝ち\n").RootNode!.VisitSelectedNodes().Last().Move!;
+        Assert.Equal((SpecialMoveType.IllegalMove, Colour.Black, SpecialMoveType.Jishogi, Colour.White),
+            (illegal.SpecialMoveType, illegal.Colour, declared.SpecialMoveType, declared.Colour));
+        Assert.Equal((Piece.None, Piece.None),
+            (Read("手合割：左七枚落ち\n").RootNode!.Board![3, 1], Read("手合割：右七枚落ち\n").RootNode!.Board![7, 1]));
+
+        // CSA形式では同じ意味のキーワードで書き、キーワードのないKIF形式の項目(表題)は書きません。
+        using var csa = new StringWriter();
+        KifuWriter.Save(csa, tree, KifuFormat.Csa);
+        Assert.Contains("$START_TIME:2024/05/01 10:00:00", csa.ToString());
+        Assert.DoesNotContain("表題", csa.ToString());
+        var again = Read(csa.ToString());
+        Assert.Equal(("テスト棋戦", "東京"), (again.Header["EventName"], again.Header["SITE"]));
+        using var kif = new StringWriter();
+        KifuWriter.Save(kif, again, KifuFormat.Kif);
+        Assert.Contains("開始日時：2024/05/01 10:00:00", kif.ToString());
     }
 
     [Fact]
@@ -90,6 +111,16 @@ public class KifuFileTests
         Assert.Equal(new[] { "+7776FU", "-3334FU", "+8822UM", "-3122GI", "+4958KI", "-4152KI" }, Csa(main));
         Assert.Equal(new[] { "角交換" }, main[4].CommentList);
         Assert.Equal("後手花子", tree.Header.WhiteName);
+
+        // 1三と3五の銀はどちらも2四に行けるので、成れるのが1三の銀だけでも「引」が要ります。
+        var board = new Board(false) { [1, 1] = PieceUtil.With(Piece.King, Colour.White), [5, 9] = Piece.King,
+            [1, 3] = Piece.Silver, [3, 5] = Piece.Silver };
+        var silvers = Read(board.ToBod() + "▲２四銀引成\n");
+        Assert.Equal(new[] { "+1324NG" }, Csa(silvers.RootNode!.VisitSelectedNodes()));
+        using var writer = new StringWriter();
+        KifuWriter.Save(writer, silvers, KifuFormat.Ki2);
+        Assert.Contains("▲２四銀引成", writer.ToString());
+        Assert.Throws<FileFormatException>(() => Read(board.ToBod() + "▲２四銀成\n"));
     }
 
     [Fact]

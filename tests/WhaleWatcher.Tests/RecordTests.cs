@@ -92,6 +92,13 @@ public class RecordTests
         Assert.Equal(new[] { "上手の玉が", "動いた" }, read[2].CommentList);
         var pv = Assert.Single(read[1].PVInfoList);
         Assert.Equal((-120, "▲７六歩(77)△５一玉(42)"), (pv.Value, string.Concat(pv.MoveList)));
+
+        // P+、P-の行だけの局面は空の盤から始めます。00ALは駒箱の残り(玉を除く)です。
+        var pieces = KifuReader.LoadFrom("V2.2\nP-11OU\nP+22KI\nP+00FU\nP-00AL\n+\n+0012FU\n");
+        var start = pieces.RootNode!.Board!;
+        Assert.Equal((Piece.None, Piece.Gold, 1, 17), (start[5, 9], start[2, 2], start.GetHand(Piece.Pawn),
+            start.GetHand(PieceUtil.With(Piece.Pawn, Colour.White))));
+        Assert.Equal(new[] { "+0012FU" }, CsaMoves(MainLine(pieces)));
     }
 
     [Fact]

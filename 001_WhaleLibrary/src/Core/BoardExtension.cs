@@ -13,7 +13,7 @@ public static class BoardExtension
     /// 棋譜上の指し手を局面上の指し手に変換します。
     /// </summary>
     /// <remarks>
-    /// 候補が複数あるときは、multipleIsNullがtrueならnull、falseなら最初の候補を返します。
+    /// 候補が複数あるときは、multipleIsNullがtrueならnull、falseなら最初の指せる候補を返します。
     /// </remarks>
     public static Move? ConvertMoveFromLiteral(this Board board, LiteralMove literal, bool multipleIsNull)
     {
@@ -22,7 +22,7 @@ public static class BoardExtension
         var colour = literal.Colour != Colour.None ? literal.Colour : board.Turn;
         if (literal.IsSpecialMove)
         {
-            return Move.CreateSpecial(literal.SpecialMoveType, colour);
+            return Move.CreateSpecial(literal.SpecialMoveType, literal.IsOpponentSpecialMove ? colour.Flip() : colour);
         }
 
         var dst = literal.SameAsOld ? board.PrevMovedSquare : literal.DstSquare;
@@ -30,7 +30,7 @@ public static class BoardExtension
 
         var candidates = FilterMoves(board, literal, GetCandidates(board, literal.Piece, colour, dst, literal.ActionType)).ToList();
         if (candidates.Count == 0 || candidates.Count > 1 && multipleIsNull) return null;
-        return candidates[0];
+        return candidates.FirstOrDefault(board.CanMove);
     }
 
     /// <summary>
@@ -181,7 +181,8 @@ public static class BoardExtension
     }
 
     /// <summary>
-    /// 指定の駒で移動先に動ける指し手をすべて返します。
+    /// 指定の駒で移動先に動ける指し手をすべて返します。右左直、上引寄の言葉は移動先に動ける同じ駒すべてから
+    /// 選ぶので、成・不成の違いで指せない駒の手も返します。
     /// </summary>
     private static IEnumerable<Move> GetCandidates(Board board, Piece kind, Colour colour, Square dst, LiteralActionType action)
     {
@@ -196,7 +197,7 @@ public static class BoardExtension
         foreach (var src in Board.Squares().Where(sq => board[sq.GetFile(), sq.GetRank()] == piece))
         {
             var move = Move.CreateMove(piece, src, dst, action == LiteralActionType.Promote);
-            if (board.CanMove(move)) yield return move;
+            if (board.CanMove(move) || board.CanMove(Move.CreateMove(piece, src, dst, !move.IsPromote))) yield return move;
         }
     }
 

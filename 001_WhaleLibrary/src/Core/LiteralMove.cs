@@ -78,6 +78,10 @@ public sealed class LiteralMove
     /// </summary>
     public Square SrcSquare { get; set; }
     public SpecialMoveType SpecialMoveType { get; set; }
+    /// <summary>
+    /// 特殊な指し手が、書かれた手番の相手のものかどうかです。(反則勝ちは相手の反則負けです)
+    /// </summary>
+    public bool IsOpponentSpecialMove { get; set; }
 
     public bool IsSpecialMove => SpecialMoveType != SpecialMoveType.None;
 

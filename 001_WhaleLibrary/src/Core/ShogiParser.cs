@@ -23,6 +23,7 @@ public static class ShogiParser
         ["連続王手の千日手"] = SpecialMoveType.OuteSennichite, ["切れ負け"] = SpecialMoveType.TimeUp,
         ["時間切れ"] = SpecialMoveType.TimeUp, ["反則負け"] = SpecialMoveType.IllegalMove,
         ["詰み"] = SpecialMoveType.CheckMate, ["最大手数"] = SpecialMoveType.MaxMoves,
+        ["反則勝ち"] = SpecialMoveType.IllegalMove, ["入玉勝ち"] = SpecialMoveType.Jishogi,
     };
 
     private static readonly Regex MoveRegex = new(
@@ -67,6 +68,7 @@ public static class ShogiParser
         if (m.Groups["special"].Success)
         {
             move.SpecialMoveType = SpecialTable[m.Groups["special"].Value];
+            move.IsOpponentSpecialMove = m.Groups["special"].Value == "反則勝ち";
         }
         else
         {

@@ -31,8 +31,8 @@ namespace WhaleLibrary.File
 		{
 			switch (Path.GetExtension(path ?? "").ToLowerInvariant())
 			{
-				case ".kif": case ".kifu": return KifuFormat.Kif;
-				case ".ki2": case ".ki2u": return KifuFormat.Ki2;
+				case ".kif": return KifuFormat.Kif;
+				case ".ki2": return KifuFormat.Ki2;
 				case ".csa": return KifuFormat.Csa;
 				default: throw new ArgumentException($"棋譜ファイルの拡張子ではありません。({path})", nameof(path));
 			}
@@ -51,12 +51,14 @@ namespace WhaleLibrary.File
 				return;
 			}
 
-			// 対局者名と棋戦はKIFの名前で、名前の決まった項目(持ち時間など)以外は読み込んだ名前のまま書きます。
+			// 対局者名、棋戦とCSA形式のキーワード(START_TIMEなど)はKIFの名前で、
+			// 名前の決まった項目(持ち時間の設定など)以外のほかの項目は読み込んだ名前のまま書きます。
 			var header = tree.Header;
 			foreach (var key in header.Keys.Where(e => header[e] != ""))
 			{
 				var name = key == nameof(Header.BlackName) ? "先手" : key == nameof(Header.WhiteName) ? "後手" :
-					key == "EventName" ? "棋戦" : typeof(Header).GetProperty(key) == null ? key : null;
+					key == "EventName" ? "棋戦" : typeof(Header).GetProperty(key) != null ? null :
+					CsaUtil.HeaderKeywords.FirstOrDefault(e => e.Value == key).Key ?? key;
 				if (name != null) writer.WriteLine($"{name}：{header[key]}");
 			}
 

@@ -11,6 +11,7 @@ namespace WhaleLibrary.File.Csa
     {
         private readonly bool[] ranks = new bool[10];
         private bool isInitPos;
+        private bool hasPieces;
 
         public CsaBoardParser()
         {
@@ -23,9 +24,9 @@ namespace WhaleLibrary.File.Csa
         public Board Board { get; private set; }
 
         /// <summary>
-        /// 盤面がすべて読み込まれたかどうかです。
+        /// 盤面がすべて読み込まれたかどうかです。P+、P-の行だけの局面は空の盤から始めます。
         /// </summary>
-        public bool HasBoard => this.isInitPos || this.ranks.Skip(1).All(_ => _);
+        public bool HasBoard => this.isInitPos || this.ranks.Skip(1).All(_ => _) || this.hasPieces && !this.ranks.Contains(true);
 
         /// <summary>
         /// 局面の行を一行読み込みます。局面の行でなければfalseを返します。
@@ -103,6 +104,7 @@ namespace WhaleLibrary.File.Csa
         private bool ParsePieces(string line)
         {
             var colour = line[1] == '+' ? Colour.Black : Colour.White;
+            this.hasPieces = true;
             for (var i = 2; i + 4 <= line.Length; i += 4)
             {
                 var file = line[i] - '0';

@@ -9,6 +9,15 @@ namespace WhaleLibrary.File.Csa
     public static class CsaUtil
     {
         /// <summary>
+        /// KIF形式のヘッダの項目名と、同じ意味のCSA形式のキーワードです。(棋戦とEVENTはEventNameとして読みます)
+        /// </summary>
+        internal static readonly Dictionary<string, string> HeaderKeywords = new Dictionary<string, string>
+        {
+            ["場所"] = "SITE", ["開始日時"] = "START_TIME", ["終了日時"] = "END_TIME",
+            ["戦型"] = "OPENING", ["持ち時間"] = "TIME_LIMIT",
+        };
+
+        /// <summary>
         /// "Key:Value"形式の行を解析します。
         /// </summary>
         /// <param name="line">解析する行</param>

@@ -22,10 +22,12 @@ namespace WhaleLibrary.File.Csa
             writer.WriteLine("V2.2");
             if (!string.IsNullOrEmpty(header.BlackName)) writer.WriteLine("N+" + header.BlackName);
             if (!string.IsNullOrEmpty(header.WhiteName)) writer.WriteLine("N-" + header.WhiteName);
-            // 名前の決まった項目(対局者名や持ち時間)以外は、読み込んだ名前のまま$の行にします。
+            // 名前の決まった項目(対局者名や持ち時間の設定)以外は、CSA形式のキーワードで$の行にします。
+            // KIF形式の項目名(日本語の名前)で、CSA形式にキーワードのないものは書きません。
             foreach (var key in header.Keys.Where(_ => typeof(Header).GetProperty(_) == null && header[_] != ""))
             {
-                writer.WriteLine($"${(key == "EventName" ? "EVENT" : key)}:{header[key]}");
+                var name = key == "EventName" ? "EVENT" : CsaUtil.HeaderKeywords.TryGetValue(key, out var keyword) ? keyword : key;
+                if (name.All(_ => _ < 0x80)) writer.WriteLine($"${name}:{header[key]}");
             }
 
             var board = tree.RootNode!.Board!;
