@@ -76,7 +76,11 @@ public class KifuFileTests
         Assert.Equal(TimeSpan.FromSeconds(36), branch[0].TotalDuration);
 
         // 反則勝ちは相手の反則負け、入玉勝ちは持将棋の宣言、七枚落ちは左右の銀のどちらかを落とします。
-        var illegal = Read("   1 ７六歩(77)\n   2 反則勝ち\n").RootNode!.VisitSelectedNodes().Last().Move!;
+        var illegalTree = Read("   1 ７六歩(77)\n   2 反則勝ち\n");
+        var illegal = illegalTree.RootNode!.VisitSelectedNodes().Last().Move!;
+        using var illegalKif = new StringWriter();
+        KifuWriter.Save(illegalKif, illegalTree, KifuFormat.Kif);
+        Assert.Contains("   2 反則勝ち", illegalKif.ToString());
         var declared = Read("   1 ７六歩(77)\n   2 入玉勝ち\n").RootNode!.VisitSelectedNodes().Last().Move!;
         Assert.Equal((SpecialMoveType.IllegalMove, Colour.Black, SpecialMoveType.Jishogi, Colour.White),
             (illegal.SpecialMoveType, illegal.Colour, declared.SpecialMoveType, declared.Colour));

@@ -44,7 +44,9 @@ public static class BoardExtension
         if (board == null || move == null) return null;
         if (move.IsSpecialMove)
         {
-            return new LiteralMove { Colour = move.Colour, SpecialMoveType = move.SpecialMoveType };
+            // 手番でない側の反則負けは、手番側の反則勝ちとして書きます。
+            var isOpponent = move.SpecialMoveType == SpecialMoveType.IllegalMove && move.Colour != board.Turn;
+            return new LiteralMove { Colour = isOpponent ? board.Turn : move.Colour, SpecialMoveType = move.SpecialMoveType, IsOpponentSpecialMove = isOpponent };
         }
 
         var piece = move.IsDrop ? move.Piece : board[move.SrcSquare.GetFile(), move.SrcSquare.GetRank()];

@@ -107,7 +107,7 @@ public sealed class LiteralMove
         if (Colour == Colour.White) sb.Append('△');
         if (IsSpecialMove)
         {
-            return sb.Append(SpecialNames[(int)SpecialMoveType]).ToString();
+            return sb.Append(IsOpponentSpecialMove ? "反則勝ち" : SpecialNames[(int)SpecialMoveType]).ToString();
         }
 
         if (SameAsOld)
