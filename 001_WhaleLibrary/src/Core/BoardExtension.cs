@@ -141,7 +141,7 @@ public static class BoardExtension
     private static string HandToBod(Board board, Colour colour)
     {
         var items =
-            from kind in new[] { Piece.Rook, Piece.Bishop, Piece.Gold, Piece.Silver, Piece.Knight, Piece.Lance, Piece.Pawn }
+            from kind in PieceUtil.HandKinds
             let count = board.GetHand(PieceUtil.With(kind, colour))
             where count > 0
             select LiteralMove.PieceNames[(int)kind] + (count > 1 ? IntConverter.Convert(NumberType.KanjiWideNumber, count) : "");

@@ -100,6 +100,24 @@ public sealed class LiteralMove
         return ActionType == LiteralActionType.None || Piece.CanPromote() && !Piece.IsPromoted();
     }
 
+    /// <summary>
+    /// 右・左・直の言葉です。
+    /// </summary>
+    internal string RelFileText => RelFileType == RelFileType.Right ? "右" : RelFileType == RelFileType.Left ? "左" :
+        RelFileType == RelFileType.Straight ? "直" : "";
+
+    /// <summary>
+    /// 上・引・寄の言葉です。
+    /// </summary>
+    internal string RankMoveText => RankMoveType == RankMoveType.Up ? "上" : RankMoveType == RankMoveType.Back ? "引" :
+        RankMoveType == RankMoveType.Sideways ? "寄" : "";
+
+    /// <summary>
+    /// 成・不成・打の言葉です。
+    /// </summary>
+    internal string ActionText => ActionType == LiteralActionType.Promote ? "成" : ActionType == LiteralActionType.Unpromote ? "不成" :
+        ActionType == LiteralActionType.Drop ? "打" : "";
+
     public override string ToString()
     {
         var sb = new StringBuilder();
@@ -120,12 +138,7 @@ public sealed class LiteralMove
         }
 
         sb.Append(PieceNames[(int)Piece.GetKind()]);
-        sb.Append(RelFileType == RelFileType.Right ? "右" : RelFileType == RelFileType.Left ? "左" :
-            RelFileType == RelFileType.Straight ? "直" : "");
-        sb.Append(RankMoveType == RankMoveType.Up ? "上" : RankMoveType == RankMoveType.Back ? "引" :
-            RankMoveType == RankMoveType.Sideways ? "寄" : "");
-        sb.Append(ActionType == LiteralActionType.Promote ? "成" : ActionType == LiteralActionType.Unpromote ? "不成" :
-            ActionType == LiteralActionType.Drop ? "打" : "");
+        sb.Append(RelFileText).Append(RankMoveText).Append(ActionText);
         if (!SrcSquare.IsEmpty())
         {
             sb.Append('(').Append(SrcSquare.GetFile()).Append(SrcSquare.GetRank()).Append(')');

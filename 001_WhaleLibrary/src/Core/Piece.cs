@@ -29,6 +29,12 @@ public static class PieceUtil
     internal const int WhiteFlag = 32;
 
     /// <summary>
+    /// 持駒になる駒の種類を、飛から歩の順に並べたものです。
+    /// </summary>
+    internal static readonly Piece[] HandKinds =
+        { Piece.Rook, Piece.Bishop, Piece.Gold, Piece.Silver, Piece.Knight, Piece.Lance, Piece.Pawn };
+
+    /// <summary>
     /// 成っていない駒の種類を、玉も含めて指定の手番の駒として返します。
     /// </summary>
     public static IEnumerable<Piece> RawTypes(Colour colour)

@@ -58,12 +58,7 @@ public sealed class SoundManager : IEffectSoundManager
 		else
 			words.AddRange(new[] { move.DstSquare.GetFile(), move.DstSquare.GetRank() }.Select(n => n.ToString()));
 		words.Add(LiteralMove.PieceNames[(int)move.Piece.GetKind()]);
-		words.Add(move.RelFileType == RelFileType.Right ? "右" : move.RelFileType == RelFileType.Left ? "左" :
-			move.RelFileType == RelFileType.Straight ? "直" : "");
-		words.Add(move.RankMoveType == RankMoveType.Up ? "上" : move.RankMoveType == RankMoveType.Back ? "引" :
-			move.RankMoveType == RankMoveType.Sideways ? "寄" : "");
-		words.Add(move.ActionType == LiteralActionType.Promote ? "成" : move.ActionType == LiteralActionType.Unpromote ? "不成" :
-			move.ActionType == LiteralActionType.Drop ? "打" : "");
+		words.AddRange(new[] { move.RelFileText, move.RankMoveText, move.ActionText });
 
 		var paths = words.Where(w => w.Length > 0).Select(GetPath).OfType<string>().ToList();
 		var id = Interlocked.Increment(ref this.moveId);

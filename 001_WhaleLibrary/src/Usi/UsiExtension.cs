@@ -95,7 +95,7 @@ public static class UsiExtension
 		sb.Append(board.Turn == Colour.White ? " w " : " b ");
 		var hands =
 			from colour in new[] { Colour.Black, Colour.White }
-			from kind in new[] { Piece.Rook, Piece.Bishop, Piece.Gold, Piece.Silver, Piece.Knight, Piece.Lance, Piece.Pawn }
+			from kind in PieceUtil.HandKinds
 			let piece = PieceUtil.With(kind, colour)
 			let count = board.GetHand(piece)
 			where count > 0

@@ -21,9 +21,7 @@ public class GLShogiElement : GLElement
 {
 	private const double DesignWidth = 640;
 	private const double DesignHeight = 360;
-	private static readonly Piece[] HandKinds =
-		{ Piece.Rook, Piece.Bishop, Piece.Gold, Piece.Silver, Piece.Knight, Piece.Lance, Piece.Pawn };
-	private static readonly Piece[] BoxKinds = new[] { Piece.King }.Concat(HandKinds).ToArray();
+	private static readonly Piece[] BoxKinds = new[] { Piece.King }.Concat(PieceUtil.HandKinds).ToArray();
 	private static readonly Color LastMoveColor = Color.FromArgb(90, 255, 160, 0);
 	private static readonly Color MovableColor = Color.FromArgb(70, 0, 150, 255);
 
@@ -313,9 +311,9 @@ public class GLShogiElement : GLElement
 		foreach (var colour in new[] { Colour.Black, Colour.White })
 		{
 			var index = HitCell(HandRect(colour), point);
-			if (index >= 0 && index < HandKinds.Length)
+			if (index >= 0 && index < PieceUtil.HandKinds.Length)
 			{
-				var piece = PieceUtil.With(HandKinds[index], colour);
+				var piece = PieceUtil.With(PieceUtil.HandKinds[index], colour);
 				return board.GetHand(piece) > 0 ? piece : Piece.None;
 			}
 		}
@@ -402,8 +400,8 @@ public class GLShogiElement : GLElement
 			DrawPiece(renderer, At(board, square), SquareRect(square));
 		}
 
-		RenderPieces(renderer, HandRect(Colour.Black), HandKinds, Colour.Black, board.GetHand);
-		RenderPieces(renderer, HandRect(Colour.White), HandKinds, Colour.White, board.GetHand);
+		RenderPieces(renderer, HandRect(Colour.Black), PieceUtil.HandKinds, Colour.Black, board.GetHand);
+		RenderPieces(renderer, HandRect(Colour.White), PieceUtil.HandKinds, Colour.White, board.GetHand);
 		if (EditMode == EditMode.Edit)
 		{
 			RenderPieces(renderer, BoxRect, BoxKinds, ViewSide, board.GetLeavePieceCount);
@@ -475,7 +473,7 @@ public class GLShogiElement : GLElement
 		{
 			var move = arrow.Move;
 			var from = Center(move.IsDrop
-				? CellRect(HandRect(move.Colour), Array.IndexOf(HandKinds, move.Piece.GetKind()))
+				? CellRect(HandRect(move.Colour), Array.IndexOf(PieceUtil.HandKinds, move.Piece.GetKind()))
 				: SquareRect(move.SrcSquare));
 			var to = Center(SquareRect(move.DstSquare));
 			var angle = Math.Atan2(to.Y - from.Y, to.X - from.X);
