@@ -137,12 +137,14 @@ public sealed class LibCommandsTests : IDisposable
         fixture.Invoke(() =>
         {
             LibCommands.SetTree(new MoveNodeTree(), askForSave: false);
+            TheWhale.NodeTree.Header["EventName"] = "検証戦";
             Clipboard.SetText(Kif);
             LibCommands.PasteKifu.Execute(null);
         });
 
         var tree = TheWhale.NodeTree;
         Assert.Equal(("先手太郎", "後手花子"), (tree.Header.BlackName, tree.Header.WhiteName));
+        Assert.DoesNotContain("EventName", tree.Header.Keys);
         Assert.Equal(4, tree.VisitSelectedNodes().Count(e => e.Move != null));
     }
 

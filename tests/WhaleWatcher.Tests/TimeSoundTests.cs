@@ -13,9 +13,11 @@ namespace WhaleWatcher.Tests;
 public class TimeSoundTests
 {
     private readonly TimeManager time = TheWhale.TimeManager;
+    private readonly TheWhaleFixture fixture;
 
-    public TimeSoundTests()
+    public TimeSoundTests(TheWhaleFixture fixture)
     {
+        this.fixture = fixture;
         time.StopThinkingTime();
         time.BreakTimePeriods = new List<TimePeriod>();
     }
@@ -108,12 +110,23 @@ public class TimeSoundTests
             Move.CreateMove(Piece.Bishop, Square.SQ88, Square.SQ22, true),
             Move.CreateMove(PieceUtil.With(Piece.Silver, Colour.White), Square.SQ31, Square.SQ22, false),
         };
-        var board = new Board();
-        Assert.All(moves.Take(count - 1), move => Assert.True(board.DoMove(move)));
-        var literal = board.ConvertLiteralFromMove(moves[count - 1], false)!;
+        // 表示中の棋譜を一手ずつ進めたときに、その手が読み上げられます。
+        var tree = TheWhale.NodeTree;
+        var (root, curr) = (tree.RootNode!, tree.CurrNode!);
+        try
+        {
+            fixture.Invoke(() => tree.SetRootBoard(new Board()));
+            Assert.All(moves, move => fixture.Invoke(() => Assert.True(tree.DoMove(move))));
+            fixture.Invoke(() => tree.SetNodeListIndex(count - 1));
 
-        Assert.Equal(expected.Split(' '), Played(() => TheWhale.SoundManager.PlayMoveSE(literal)));
-        Assert.Empty(Played(() => TheWhale.SoundManager.PlayMoveSE(literal), SoundFlags.Countdown));
+            Assert.Equal(expected.Split(' '), Played(() => fixture.Invoke(() => tree.Redo())));
+            fixture.Invoke(() => tree.Undo());
+            Assert.Empty(Played(() => fixture.Invoke(() => tree.Redo()), SoundFlags.Countdown));
+        }
+        finally
+        {
+            fixture.Invoke(() => { tree.SetRootNode(root); tree.SetCurrNode(curr); });
+        }
     }
 
     [Fact]

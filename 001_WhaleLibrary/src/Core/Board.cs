@@ -15,6 +15,7 @@ public sealed class Board
     private readonly int[,] hands = new int[3, 9];
     private readonly List<(Move Move, Piece Moved, Piece Took)> undoList = new();
     private readonly List<Move> redoList = new();
+    private Square prevMovedSquareBeforeHistory = Square.Empty;
 
     /// <summary>
     /// 平手の初期局面を作ります。
@@ -78,7 +79,7 @@ public sealed class Board
     public Move? LastMove => this.undoList.Count > 0 ? this.undoList[this.undoList.Count - 1].Move : null;
 
     /// <summary>
-    /// 最後に駒が動いた升を取得します。ない場合はEmptyです。
+    /// 最後に駒が動いた升を取得します。履歴なしで複製した局面では、複製元で最後に駒が動いた升です。ない場合はEmptyです。
     /// </summary>
     public Square PrevMovedSquare
     {
@@ -91,7 +92,7 @@ public sealed class Board
                     return this.undoList[i].Move.DstSquare;
                 }
             }
-            return Square.Empty;
+            return this.prevMovedSquareBeforeHistory;
         }
     }
 
@@ -281,7 +282,11 @@ public sealed class Board
     /// <summary>
     /// 取り消しのための履歴を消します。
     /// </summary>
-    public void ClearUndoList() => this.undoList.Clear();
+    public void ClearUndoList()
+    {
+        this.undoList.Clear();
+        this.prevMovedSquareBeforeHistory = Square.Empty;
+    }
 
     /// <summary>
     /// やり直しのための履歴を消します。
@@ -291,10 +296,11 @@ public sealed class Board
     /// <summary>
     /// 局面を複製します。
     /// </summary>
-    /// <param name="keepViewEditState">trueなら指し手の履歴(最後の手を含む)も複製します。</param>
+    /// <param name="keepViewEditState">trueなら指し手の履歴(最後の手を含む)も複製します。falseでも最後に駒が動いた升は引き継ぎます。</param>
     public Board Clone(bool keepViewEditState)
     {
         var board = new Board(false) { Turn = Turn, MoveCount = MoveCount };
+        board.prevMovedSquareBeforeHistory = keepViewEditState ? this.prevMovedSquareBeforeHistory : PrevMovedSquare;
         Array.Copy(this.pieces, board.pieces, this.pieces.Length);
         Array.Copy(this.hands, board.hands, this.hands.Length);
         if (keepViewEditState)

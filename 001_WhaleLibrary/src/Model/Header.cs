@@ -51,11 +51,15 @@ namespace WhaleLibrary.Model {
         }
 
         /// <summary>
-        /// 与えられたヘッダの項目をすべてこのヘッダに上書きします。
+        /// 与えられたヘッダの項目をすべてこのヘッダに上書きし、与えられたヘッダにない項目は消します。
         /// </summary>
         public void Overwrite(Header header) {
             if (header == null)
                 throw new ArgumentNullException(nameof(header));
+            foreach (var key in this.Keys.Except(header.Keys)) {
+                SetValue<object?>(key, null);
+                using (this.LazyLock()) this.keys.Remove(key);
+            }
             foreach (var key in header.Keys)
                 this.Set(header.GetValue<object>(key), key);
         }
