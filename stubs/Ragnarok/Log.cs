@@ -28,6 +28,24 @@ namespace Ragnarok
         }
 
         /// <summary>
+        /// ライブラリが読み込まれたときに logs フォルダを作ります。ログより先にそこへ書くファイルもあるためです。
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Start()
+        {
+            try
+            {
+                Directory.CreateDirectory(Path.Combine(BaseDirectory, "logs"));
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+        }
+
+        /// <summary>
         /// 情報を出力します。
         /// </summary>
         public static void Info(string format, params object?[] args)
@@ -89,5 +107,16 @@ namespace Ragnarok
             {
             }
         }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>
+    /// モジュール初期化子の印です(.NET Framework にはないのでここで宣言します)。
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }

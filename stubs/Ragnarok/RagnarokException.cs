@@ -9,8 +9,6 @@ namespace Ragnarok
     [Serializable]
     public class RagnarokException : Exception
     {
-        public RagnarokException() { }
         public RagnarokException(string message) : base(message) { }
-        public RagnarokException(string message, Exception innerException) : base(message, innerException) { }
     }
 }

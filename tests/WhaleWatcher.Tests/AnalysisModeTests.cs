@@ -45,7 +45,7 @@ public class AnalysisModeTests
         var settings = TheWhale.Settings;
         var main = TheWhale.MainViewModel;
         var analyze = TheWhale.AnalyzeViewModel;
-        var path = Path.GetTempFileName();
+        var path = Path.Combine(Path.GetTempPath(), $"analysis-{Guid.NewGuid():N}.config");
         var (multiPV, useMultiPV, limit) = (settings.AS_AnalyzeMultiPVCount, analyze.UseMultiPV, analyze.ThinkLimit);
         var (editMode, canMove, arrowMode) = (main.EditMode, main.CanMakeMoveByGui, TheWhale.MoveArrowViewModel.CanArrowVisibleMode);
         var (oldElement, oldEffects, canAutoPlay) = (TheWhale.ShogiElement, TheWhale.EffectManager, TheWhale.AutoPlayManager.CanAutoPlay);

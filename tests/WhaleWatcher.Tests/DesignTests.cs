@@ -81,6 +81,12 @@ public sealed class DesignTests : IDisposable
         Assert.Equal(1, list[1]!.UseSameAsOrdinal);
         Assert.All(list.Skip(2), Assert.Null);
         Assert.Equal(Path.Combine(dir, "design.config"), loaded.FileName);
+
+        // A file that is not a design file is refused, and the design stays.
+        var kif = Path.Combine(dir, "record.kif");
+        File.WriteAllText(kif, "手合割：平手\n");
+        Assert.ThrowsAny<Exception>(() => loaded.Load(kif));
+        Assert.Equal(200, loaded.BoardRect.X);
     }
 
     [Fact]

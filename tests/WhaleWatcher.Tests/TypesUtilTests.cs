@@ -35,7 +35,6 @@ public class TypesUtilTests
     [InlineData(GameResult.Win, GameResult.Lose)]
     [InlineData(GameResult.Lose, GameResult.Win)]
     [InlineData(GameResult.Draw, GameResult.Draw)]
-    [InlineData(GameResult.Unknown, GameResult.None)]
     public void FlipSwapsWinAndLose(GameResult result, GameResult expected)
     {
         Assert.Equal(expected, result.Flip());

@@ -935,7 +935,10 @@ namespace WhaleLibrary.Command
                 var path = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly()!.Location)!, "logs", filename);
                 // UseShellExecute lets the shell choose the program registered for the file. On
                 // .NET 6 the default is false, and in that case a text file or URL would not open.
-                Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
+                // Mono on Unix would run the file itself, so the desktop's opener is asked there.
+                Process.Start(Environment.OSVersion.Platform == PlatformID.Unix
+                    ? new ProcessStartInfo("xdg-open", $"\"{path}\"")
+                    : new ProcessStartInfo(path) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

@@ -29,7 +29,7 @@ namespace WhaleLibrary.File
 		/// </summary>
 		public static KifuFormat GetFormat(string path)
 		{
-			switch (Path.GetExtension(path ?? "").ToLowerInvariant())
+			switch (Path.GetExtension(path).ToLowerInvariant())
 			{
 				case ".kif": return KifuFormat.Kif;
 				case ".ki2": return KifuFormat.Ki2;
@@ -39,12 +39,20 @@ namespace WhaleLibrary.File
 		}
 
 		/// <summary>
+		/// 棋譜を拡張子の形式で、Shift_JISのファイルに書き出します。
+		/// </summary>
+		public static void SaveFile(string path, MoveNodeTree tree)
+		{
+			var format = GetFormat(path);
+			using (var writer = new StreamWriter(path, false, KifuUtil.DefaultEncoding))
+				Save(writer, tree, format);
+		}
+
+		/// <summary>
 		/// 棋譜を書き出します。KIFとKI2では本譜の後に変化を「変化：N手」から書きます。
 		/// </summary>
 		public static void Save(TextWriter writer, MoveNodeTree tree, KifuFormat format)
 		{
-			if (writer == null) throw new ArgumentNullException(nameof(writer));
-			if (tree == null) throw new ArgumentNullException(nameof(tree));
 			if (format == KifuFormat.Csa)
 			{
 				CsaWriter.Save(writer, tree);

@@ -32,6 +32,8 @@ namespace WhaleLibrary.View
 
             // Only the designer columns, bound by DataPropertyName, appear in the grid.
             thinkReportGrid.AutoGenerateColumns = false;
+            // 行の高さをセルのフォントで書いた日本語の高さに合わせます(Monoは行を自動で高くせず、収まらない文字を描きません)。
+            thinkReportGrid.RowTemplate.Height = TextRenderer.MeasureText("最善手", thinkReportGrid.DefaultCellStyle.Font).Height + 6;
             thinkReportGrid.CellMouseDoubleClick += thinkReportGrid_CellMouseDoubleClick;
             thinkReportGrid.CellContentClick += thinkReportGrid_CellContentClick;
 

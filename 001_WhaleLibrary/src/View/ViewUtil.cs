@@ -6,13 +6,10 @@ namespace WhaleLibrary.View
 	public static class ViewUtil
 	{
 		/// <summary>
-		/// フォントとアイコンをアプリ共通のものにします。
+		/// アイコンをアプリ共通のものにします。フォントはウィンドウのものを使います。
 		/// </summary>
 		public static void InitializeForm(Form form)
 		{
-			// デザイナでフォントを指定していないウィンドウは、システムのUIフォントを使います。
-			if (Equals(form.Font, Control.DefaultFont))
-				form.Font = SystemFonts.MessageBoxFont;
 			form.Icon = TheWhale.AppIcon;
 		}
 

@@ -106,8 +106,7 @@ namespace WhaleWatcher.AppModes
                 {
                     nodeTree.RemoveNode(plyNode);
                 }
-                using var writer = new StreamWriter(filePath, false, Ragnarok.Util.SJisEncoding);
-                KifuWriter.Save(writer, nodeTree, KifuWriter.GetFormat(filePath));
+                KifuWriter.SaveFile(filePath, nodeTree);
             }
             catch (Exception ex)
             {

@@ -65,7 +65,7 @@ namespace Ragnarok.Utility
         }
 
         /// <summary>
-        /// 保存されていない変更を捨て、ファイルから設定値を読み直します。
+        /// 保存されていない変更を捨て、ファイルから設定値を読み直します。設定ファイルでなければ例外を投げます。
         /// </summary>
         public void Reload()
         {
@@ -95,15 +95,11 @@ namespace Ragnarok.Utility
                 return result;
             }
 
-            XDocument doc;
-            try
+            // 設定ファイルでないファイルは読み込まず、今の設定値を残します。
+            var doc = XDocument.Load(FilePath);
+            if (doc.Root!.Name != "Settings")
             {
-                doc = XDocument.Load(FilePath);
-            }
-            catch (XmlException ex)
-            {
-                Log.ErrorException(ex, $"設定ファイル'{FilePath}'を読み込めませんでした。");
-                return result;
+                throw new InvalidDataException($"'{FilePath}'は設定ファイルではありません。");
             }
 
             foreach (var element in doc.Root!.Elements("Value"))

@@ -65,14 +65,14 @@ public sealed class EngineConnectDialog : Form
 		//
 		this.exeFilePathTextBox.Location = new Point(90, 12);
 		this.exeFilePathTextBox.Name = "exeFilePathTextBox";
-		this.exeFilePathTextBox.Size = new Size(260, 19);
+		this.exeFilePathTextBox.Size = new Size(240, 19);
 		this.exeFilePathTextBox.TabIndex = 0;
 		//
 		// exeFileButton
 		//
-		this.exeFileButton.Location = new Point(356, 10);
+		this.exeFileButton.Location = new Point(337, 9);
 		this.exeFileButton.Name = "exeFileButton";
-		this.exeFileButton.Size = new Size(56, 23);
+		this.exeFileButton.Size = new Size(75, 25);
 		this.exeFileButton.TabIndex = 1;
 		this.exeFileButton.Text = "参照...";
 		this.exeFileButton.Click += new EventHandler(this.exeFileButton_Click);

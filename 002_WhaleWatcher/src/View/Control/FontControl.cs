@@ -98,7 +98,6 @@ public class FontControl : UserControl
         this.sizeNumericUpDown.Name = "sizeNumericUpDown";
         this.sizeNumericUpDown.Size = new Size(82, 23);
         this.sizeNumericUpDown.TabIndex = 1;
-        this.sizeNumericUpDown.TextAlign = HorizontalAlignment.Right;
         this.sizeNumericUpDown.Value = new decimal(new int[] { 1, 0, 0, 0 });
         //
         // styleLabel

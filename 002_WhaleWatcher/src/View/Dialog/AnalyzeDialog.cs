@@ -111,7 +111,6 @@ public class AnalyzeDialog : Form
         this.multiPVUpDown.Name = "multiPVUpDown";
         this.multiPVUpDown.Size = new Size(60, 27);
         this.multiPVUpDown.TabIndex = 0;
-        this.multiPVUpDown.TextAlign = HorizontalAlignment.Right;
         this.multiPVUpDown.Value = 1;
         //
         // buttonPanel

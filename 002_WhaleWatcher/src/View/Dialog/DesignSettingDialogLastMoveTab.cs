@@ -193,7 +193,7 @@ namespace WhaleWatcher.View.Dialog
             label1.Name = "label1";
             label1.Size = new System.Drawing.Size(89, 15);
             label1.TabIndex = 8;
-            label1.Text = "手数の表示色：";
+            label1.Text = "最終着手の表示色：";
             // 
             // xNumericUpDown
             // 
@@ -214,7 +214,7 @@ namespace WhaleWatcher.View.Dialog
             label5.Name = "label5";
             label5.Size = new System.Drawing.Size(101, 15);
             label5.TabIndex = 3;
-            label5.Text = "手数の表示位置：";
+            label5.Text = "最終着手の表示位置：";
             // 
             // fontControl
             // 

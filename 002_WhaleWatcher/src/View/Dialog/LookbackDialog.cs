@@ -49,7 +49,6 @@ public class LookbackDialog : AnalyzeDialog
         this.thinkTimeUpDown.Name = "thinkTimeUpDown";
         this.thinkTimeUpDown.Size = new Size(70, 27);
         this.thinkTimeUpDown.TabIndex = 1;
-        this.thinkTimeUpDown.TextAlign = HorizontalAlignment.Right;
         this.thinkTimeUpDown.Value = 1;
         //
         // tailToHeadCheckBox

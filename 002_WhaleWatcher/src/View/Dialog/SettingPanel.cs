@@ -166,7 +166,6 @@ internal sealed class SettingPanel : TableLayoutPanel
             DecimalPlaces = decimalPlaces,
             Increment = decimalPlaces > 0 ? 0.05m : 1,
             Width = 82,
-            TextAlign = HorizontalAlignment.Right,
         };
         bindings.Add(number, nameof(NumericUpDown.Value), model, property, new ValueToDecimalConverter());
         return number;
