@@ -204,6 +204,41 @@ public class AnalysisModeTests
     }
 
     [Fact]
+    public void AWatchRefusedAtTheSavePromptLeavesTheAnalysisEngineAndDisposesItsOwn()
+    {
+        var path = Path.Combine(Path.GetTempPath(), $"watch-{Guid.NewGuid():N}.kif");
+        File.WriteAllText(path, Kif);
+        try
+        {
+            WithApp(KifuReader.LoadFrom(Kif), () =>
+            {
+                var analysis = UsiEngineHolder.Create(engineData, "FS1");
+                var watch = UsiEngineHolder.Create(engineData, "FS2");
+                fixture.Invoke(() => AppAnalyzeMode.GotoAnalyzeMode(new[] { analysis }));
+                Until(() => EngineGot("FS1> go infinite"));
+
+                fixture.Invoke(() =>
+                {
+                    // 保存の確認にキャンセルと答えます。
+                    using var timer = new System.Windows.Forms.Timer { Interval = 50 };
+                    timer.Tick += (_, __) => Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList().ForEach(f => f.DialogResult = DialogResult.Cancel);
+                    timer.Start();
+                    TheApp.Settings.WD_KifuUrl = path;
+                    AppWatchMode.GotoWatchMode(new[] { watch }, new WatchDialogViewModel(TheApp.Settings));
+                    Assert.Equal(AppModeType.Analyze, AppMode.CurrentType);
+                    Assert.Equal(new[] { analysis }, TheWhale.AnalyzeViewModel.EngineList);
+                    Assert.NotEqual(UsiEngineState.Initial, analysis.State);
+                    Assert.Equal(UsiEngineState.Initial, watch.State);
+                });
+            });
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
     public void LookbackStoresLinesOnEveryMoveOfTheRecord()
     {
         WithApp(KifuReader.LoadFrom(Kif), () =>

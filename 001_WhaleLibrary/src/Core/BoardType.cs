@@ -1,3 +1,5 @@
+using Ragnarok.Utility;
+
 namespace WhaleLibrary.Core;
 
 /// <summary>
@@ -8,6 +10,7 @@ public enum BoardType
     /// <summary>
     /// 平手
     /// </summary>
+    [Label("平手")]
     NoHandicap,
 }
 

@@ -119,7 +119,7 @@ namespace WhaleWatcher.AppModes
 		{
 			if (disposing)
 			{
-				foreach (var engine in EngineList)
+				foreach (var engine in engineList)
 				{
 					if (engine != null)
 					{
@@ -128,8 +128,10 @@ namespace WhaleWatcher.AppModes
 					}
 				}
 
-				EngineList.Clear();
-				AnalyzeNode = null;
+				// Once set up, the shared list is this mode's own; a mode refused before its setup leaves
+				// the running mode's list and node alone.
+				if (EngineList == engineList) AnalyzeNode = null;
+				engineList.Clear();
 			}
 		}
 

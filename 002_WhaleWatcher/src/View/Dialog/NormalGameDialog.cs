@@ -165,7 +165,7 @@ public sealed class NormalGameDialog : Form
         //
         // allotedUpDown
         //
-        this.allotedUpDown.Location = new Point(90, 98);
+        this.allotedUpDown.Location = new Point(115, 98);
         this.allotedUpDown.Maximum = 600;
         this.allotedUpDown.Name = "allotedUpDown";
         this.allotedUpDown.Size = new Size(70, 19);
@@ -174,13 +174,13 @@ public sealed class NormalGameDialog : Form
         // byoyomiLabel
         //
         this.byoyomiLabel.AutoSize = true;
-        this.byoyomiLabel.Location = new Point(180, 101);
+        this.byoyomiLabel.Location = new Point(195, 101);
         this.byoyomiLabel.Name = "byoyomiLabel";
         this.byoyomiLabel.Text = "秒読み(秒)";
         //
         // byoyomiUpDown
         //
-        this.byoyomiUpDown.Location = new Point(260, 98);
+        this.byoyomiUpDown.Location = new Point(280, 98);
         this.byoyomiUpDown.Maximum = 3600;
         this.byoyomiUpDown.Name = "byoyomiUpDown";
         this.byoyomiUpDown.Size = new Size(70, 19);
@@ -198,7 +198,7 @@ public sealed class NormalGameDialog : Form
         // allotedUpDown2
         //
         this.allotedUpDown2.Enabled = false;
-        this.allotedUpDown2.Location = new Point(90, 126);
+        this.allotedUpDown2.Location = new Point(115, 126);
         this.allotedUpDown2.Maximum = 600;
         this.allotedUpDown2.Name = "allotedUpDown2";
         this.allotedUpDown2.Size = new Size(70, 19);
@@ -207,7 +207,7 @@ public sealed class NormalGameDialog : Form
         // byoyomiUpDown2
         //
         this.byoyomiUpDown2.Enabled = false;
-        this.byoyomiUpDown2.Location = new Point(260, 126);
+        this.byoyomiUpDown2.Location = new Point(280, 126);
         this.byoyomiUpDown2.Maximum = 3600;
         this.byoyomiUpDown2.Name = "byoyomiUpDown2";
         this.byoyomiUpDown2.Size = new Size(70, 19);
