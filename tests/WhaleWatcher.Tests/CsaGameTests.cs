@@ -295,6 +295,40 @@ public sealed class CsaGameTests : IDisposable
     }
 
     [Fact]
+    public void StoppingMidGameStopsTheClockAndEndsTheRecordAsInterrupted()
+    {
+        using var server = new GameServer(0, 600, 10, 256);
+        using var black = new Player(server.Port, "tester");
+        StartMode(server.Port, "you", UsiEngineData.CreatePlayer(), false, true);
+        black.Agree();
+        black.Play("+9796FU");
+        Until(() => TheWhale.TimeManager.ActiveTurn == Colour.White);
+        Post(() => Commands.StopMode.Execute(null));
+
+        Until(() => AppMode.CurrentType == AppModeType.None);
+        Assert.Equal(Colour.None, TheWhale.TimeManager.ActiveTurn);
+        Assert.Equal(Move.CreateSpecial(SpecialMoveType.Interrupt, Colour.White), LastMove());
+    }
+
+    [Fact]
+    public void AMoveTheEngineEndsWithAfterResigningIsDropped()
+    {
+        // 600 seconds give the engine a long think, so the resignation comes while it thinks.
+        using var server = new GameServer(0, 600, 10, 256);
+        using var black = new Player(server.Port, "tester");
+        StartMode(server.Port, "whale", FairyStockfish, false, true);
+        black.Agree();
+        black.Play("+7776FU");
+        Until(() => Commands.Resign.CanExecute(null));
+        Commands.Resign.Execute(null);
+        Assert.Equal("#WIN", black.ReadUntil(l => l is "#WIN" or "#LOSE"));
+
+        Assert.StartsWith("投了により", AwaitMessageBox());
+        Until(() => AppMode.CurrentType == AppModeType.None);
+        fixture.Invoke(() => Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.GetType().Name == "MessageBoxForm"));
+    }
+
+    [Fact]
     public void ALoginTheServerRefusesIsShownAsAConnectionError()
     {
         using var server = new GameServer(0, 0, 1, 256);

@@ -150,6 +150,9 @@ this.Engine!.PrepareGame(CheckError);
 protected override void OnModeStopped()
 {
 this.CloseWaitDialog();
+// 対局の途中で終えたときは時計を止め、棋譜を中断で終えます。対局前は手番が決まっておらず、終局した棋譜には何も加わりません。
+TheWhale.TimeManager.StopThinkingTime();
+if (this.EngineTurn != Colour.None) { TheWhale.NodeTree.DoMove(GameReason.Chudan.ToSpecialMove(this.CurrTurn), null); }
 if (this.csaClient != null)
 {
 this.csaClient.Disconnect();
@@ -262,7 +265,8 @@ else { this.Engine!.StartThink(thinkData, this.EngineThinkCallback); }
 }
 private void EngineThinkCallback(object? sender, UsiThinkEventArgs e)
 {
-if (!this.IsModeStarted) { return; }
+// 終局をエンジンに伝えた後に返ってきた指し手は捨てます。
+if (!this.IsModeStarted || this.Engine?.State != UsiEngineState.InTheGame) { return; }
 try
 {
 // A pass result carries no move to send.
@@ -464,7 +468,7 @@ else
 {
 this.Engine!.GameOver(result.Flip());
 }
-// Stops any search still in progress without making a move.
+// 思考中なら止めます。そのとき返ってくる指し手はEngineThinkCallbackで捨てます。
 this.Engine!.MoveImmediate(false);
 }
 private void OnGameOver(Colour turn, GameResult result, GameReason reason)
