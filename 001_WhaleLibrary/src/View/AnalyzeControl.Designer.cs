@@ -169,7 +169,6 @@ namespace WhaleLibrary.View
             this.limitsNumericUpDown.Name = "limitsNumericUpDown";
             this.limitsNumericUpDown.Size = new System.Drawing.Size(190, 33);
             this.limitsNumericUpDown.TabIndex = 1;
-            this.limitsNumericUpDown.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
             this.limitsNumericUpDown.ThousandsSeparator = true;
             this.limitsNumericUpDown.Value = new decimal(new int[] {
             1,
@@ -232,7 +231,6 @@ namespace WhaleLibrary.View
             this.multiPVUpDown.ReadOnly = true;
             this.multiPVUpDown.Size = new System.Drawing.Size(86, 33);
             this.multiPVUpDown.TabIndex = 1;
-            this.multiPVUpDown.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
             this.multiPVUpDown.Value = new decimal(new int[] {
             1,
             0,

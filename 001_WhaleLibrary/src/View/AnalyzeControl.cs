@@ -171,6 +171,7 @@ namespace WhaleLibrary.View
                     lastSelect = this.thinkReportGrid.SelectedRows[0].Index;
 
                 this.thinkReportGrid.DataSource = source;
+                this.thinkReportGrid.AutoResizeColumns();
 
                 if (lastSelect >= 0)
                 {

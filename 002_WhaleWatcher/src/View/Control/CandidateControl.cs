@@ -241,7 +241,6 @@ public class CandidateControl : UserControl
         this.winRateXNumericUpDown.Name = "winRateXNumericUpDown";
         this.winRateXNumericUpDown.Size = new Size(82, 23);
         this.winRateXNumericUpDown.TabIndex = 33;
-        this.winRateXNumericUpDown.TextAlign = HorizontalAlignment.Right;
         //
         // label11
         //
@@ -313,7 +312,6 @@ public class CandidateControl : UserControl
         this.moveXNumericUpDown.Name = "moveXNumericUpDown";
         this.moveXNumericUpDown.Size = new Size(82, 23);
         this.moveXNumericUpDown.TabIndex = 24;
-        this.moveXNumericUpDown.TextAlign = HorizontalAlignment.Right;
         //
         // label3
         //
@@ -333,7 +331,6 @@ public class CandidateControl : UserControl
         this.headerYNumericUpDown.Name = "headerYNumericUpDown";
         this.headerYNumericUpDown.Size = new Size(82, 23);
         this.headerYNumericUpDown.TabIndex = 22;
-        this.headerYNumericUpDown.TextAlign = HorizontalAlignment.Right;
         //
         // label2
         //
@@ -353,7 +350,6 @@ public class CandidateControl : UserControl
         this.headerXNumericUpDown.Name = "headerXNumericUpDown";
         this.headerXNumericUpDown.Size = new Size(82, 23);
         this.headerXNumericUpDown.TabIndex = 20;
-        this.headerXNumericUpDown.TextAlign = HorizontalAlignment.Right;
         //
         // label6
         //

@@ -162,7 +162,6 @@ namespace WhaleWatcher.View.Dialog
             yNumericUpDown.Name = "yNumericUpDown";
             yNumericUpDown.Size = new System.Drawing.Size(82, 23);
             yNumericUpDown.TabIndex = 11;
-            yNumericUpDown.TextAlign = HorizontalAlignment.Right;
             // 
             // label2
             // 
@@ -204,7 +203,6 @@ namespace WhaleWatcher.View.Dialog
             xNumericUpDown.Name = "xNumericUpDown";
             xNumericUpDown.Size = new System.Drawing.Size(82, 23);
             xNumericUpDown.TabIndex = 6;
-            xNumericUpDown.TextAlign = HorizontalAlignment.Right;
             // 
             // label5
             // 

@@ -199,7 +199,6 @@ namespace WhaleWatcher.View.Dialog
             this.yNumericUpDown.Name = "yNumericUpDown";
             this.yNumericUpDown.Size = new Size(82, 23);
             this.yNumericUpDown.TabIndex = 11;
-            this.yNumericUpDown.TextAlign = HorizontalAlignment.Right;
             // 
             // label2
             // 
@@ -240,7 +239,6 @@ namespace WhaleWatcher.View.Dialog
             this.xNumericUpDown.Name = "xNumericUpDown";
             this.xNumericUpDown.Size = new Size(82, 23);
             this.xNumericUpDown.TabIndex = 6;
-            this.xNumericUpDown.TextAlign = HorizontalAlignment.Right;
             // 
             // label5
             // 

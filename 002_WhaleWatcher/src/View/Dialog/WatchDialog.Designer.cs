@@ -187,7 +187,6 @@ partial class WatchDialog
         this.watchIntervalUpDown.Name = "watchIntervalUpDown";
         this.watchIntervalUpDown.Size = new System.Drawing.Size(63, 27);
         this.watchIntervalUpDown.TabIndex = 4;
-        this.watchIntervalUpDown.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
         this.watchIntervalUpDown.Value = new decimal(new int[] { 30, 0, 0, 0 });
         // 
         // watchUrlTextBox
