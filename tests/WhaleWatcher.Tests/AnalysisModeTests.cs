@@ -268,6 +268,29 @@ public class AnalysisModeTests
     }
 
     [Fact]
+    public void ALookbackLeftBeforeItsFirstTickLeavesTheNextLookbackAlone()
+    {
+        WithApp(KifuReader.LoadFrom(Kif), () =>
+        {
+            var tree = TheWhale.NodeTree;
+            var first = UsiEngineHolder.Create(engineData, "LB1");
+            var second = UsiEngineHolder.Create(engineData, "LB2");
+            fixture.Invoke(() => AppLookbackMode.Goto(new[] { first }, 1, 1, false));
+            Until(() => EngineGot("LB1> go infinite"));
+
+            // 一手目の思考時間が過ぎる前にやめて、思考時間の長い棋譜解析を始めます。
+            fixture.Invoke(() =>
+            {
+                AppMode.NextMode(null, true);
+                AppLookbackMode.Goto(new[] { second }, 1, 10, false);
+            });
+            Until(() => EngineGot("LB2> go infinite"));
+            Thread.Sleep(2500);
+            fixture.Invoke(() => Assert.Same(tree.RootNode, tree.CurrNode));
+        });
+    }
+
+    [Fact]
     public void WatchFollowsTheGrowingRecordAndReturnsToTheMainLineAfterStudying()
     {
         var path = Path.Combine(Path.GetTempPath(), $"watch-{Guid.NewGuid():N}.kif");

@@ -84,6 +84,29 @@ public sealed class LibCommandsTests : IDisposable
     }
 
     [Fact]
+    public void TheRecordAndItsPathStayWhenTheSavePromptOrSaveAsIsCancelled()
+    {
+        Load();
+        var dropped = Path.Combine(Path.GetTempPath(), $"dropped-{Guid.NewGuid():N}.kif");
+        System.IO.File.Copy(path, dropped);
+        try
+        {
+            // A dropped file is loaded with the save prompt; cancelled, the open record stays the overwrite target.
+            Assert.Equal(1, fixture.Answer(DialogResult.Cancel, () => LibCommands.LoadKifu(dropped)));
+            Assert.Equal(path, TheWhale.MainViewModel.RepresentFilePath);
+
+            // Yes to the prompt, then no file chosen in Save As: the caller keeps the record.
+            var proceed = true;
+            Assert.Equal(2, fixture.Answer(DialogResult.Yes, () => proceed = LibCommands.AskForSave()));
+            Assert.False(proceed);
+        }
+        finally
+        {
+            System.IO.File.Delete(dropped);
+        }
+    }
+
+    [Fact]
     public void StepCommandsMoveTheCurrentNodeOnlyInPlayMode()
     {
         Load();

@@ -57,26 +57,7 @@ public sealed class ModeTests : IDisposable
     private static Piece W(Piece piece) => PieceUtil.With(piece, Colour.White);
     private static Move M(Piece piece, int src, int dst) => Move.CreateMove(piece, (Square)src, (Square)dst);
 
-    /// <summary>
-    /// Runs the action on the UI thread, answering each message box it opens; returns how many
-    /// were opened.
-    /// </summary>
-    private int Answer(DialogResult answer, Action action)
-    {
-        var boxes = new HashSet<Form>();
-        fixture.Invoke(() =>
-        {
-            using var timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (_, __) =>
-            {
-                foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal && boxes.Add(f)).ToList())
-                    box.DialogResult = answer;
-            };
-            timer.Start();
-            action();
-        });
-        return boxes.Count;
-    }
+    private int Answer(DialogResult answer, Action action) => fixture.Answer(answer, action);
 
     private static void Run(ICommand command) => CommandUtil.ExecuteCommand(command);
 

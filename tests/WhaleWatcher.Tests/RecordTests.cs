@@ -144,6 +144,18 @@ public class RecordTests
     }
 
     [Fact]
+    public void AMoveOnTheViewBoardLeavesTheRecordsPositionAndStopsStepping()
+    {
+        var tree = new MoveNodeTree();
+        Assert.True(tree.DoMove(Move.CreateMove(Piece.Pawn, SquareUtil.Create(7, 7), SquareUtil.Create(7, 6))));
+        var position = tree.Board!.Clone(true);
+
+        Assert.True(tree.DoMoveView(Move.CreateMove(PieceUtil.With(Piece.Pawn, Colour.White), SquareUtil.Create(3, 3), SquareUtil.Create(3, 4))));
+        Assert.True(Board.BoardEquals(position, tree.Board, true));
+        Assert.False(tree.CanUndo);
+    }
+
+    [Fact]
     public void LongerRecordIsMergedIntoTheTree()
     {
         const string Short = "V2.2\nPI\n+\n+7776FU,T12\n-3334FU,T6\n";

@@ -47,6 +47,27 @@ public sealed class TheWhaleFixture : IDisposable
     /// </summary>
     public void Invoke(Action action) => control!.Invoke(action);
 
+    /// <summary>
+    /// Runs the action on the UI thread, answering each message box it opens; returns how many
+    /// were opened.
+    /// </summary>
+    public int Answer(DialogResult answer, Action action)
+    {
+        var boxes = new HashSet<Form>();
+        Invoke(() =>
+        {
+            using var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (_, __) =>
+            {
+                foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal && boxes.Add(f)).ToList())
+                    box.DialogResult = answer;
+            };
+            timer.Start();
+            action();
+        });
+        return boxes.Count;
+    }
+
     public void Dispose() => Invoke(() =>
     {
         TheWhale.Uninitialize();

@@ -193,6 +193,47 @@ public class UsiTests
         Assert.IsType<UsiEngineException>(changed?.Exception);
         Assert.Null(changed!.Engine);
         Assert.False(holder.WaitEngine());
+
+        // A program that never answers usi times out, and its process is stopped.
+        var silent = UsiEngineData.CreateEngine(new UsiConnectData("/bin/sleep", arguments: "3600.25"));
+        silent.StateChangeTimeout = TimeSpan.FromSeconds(1);
+        Assert.Throws<TimeoutException>(() => UsiEngineHolder.Create(silent, "N"));
+        Assert.DoesNotContain(Directory.GetDirectories("/proc"), e =>
+            File.Exists(e + "/cmdline") && File.ReadAllText(e + "/cmdline").Contains("3600.25"));
+    }
+
+    /// <summary>
+    /// As leaving a mode does, the engine is disconnected while it starts and while it thinks;
+    /// each time it connects, starts and thinks again.
+    /// </summary>
+    [Fact]
+    public void AnEngineDisconnectedWhileStartingOrThinkingStartsAndThinksAgain()
+    {
+        using var engine = UsiEngineCreator.Create(UsiEngineData.CreateEngine(new UsiConnectData(FairyStockfish)));
+        void Start()
+        {
+            using var done = new ManualResetEventSlim();
+            engine.Connect();
+            engine.GoState(UsiEngineState.UsiOk, (_, e) => { if (e.Exception == null) done.Set(); });
+            Assert.True(done.Wait(Wait));
+            Prepare(engine);
+        }
+
+        engine.Connect();
+        engine.GoState(UsiEngineState.UsiOk, (_, __) => { });
+        engine.Disconnect(true);
+        Start();
+        engine.StartThinkInfinite(new Board());
+        engine.Disconnect(true);
+        Start();
+        var result = Await(cb => engine.StartThink(new UsiStartThinkData
+        {
+            Board = new Board(),
+            BlackTotalTime = TimeSpan.Zero,
+            WhiteTotalTime = TimeSpan.Zero,
+            Byoyomi = TimeSpan.FromMilliseconds(300),
+        }, cb));
+        Assert.True(new Board().CanMove(result.Move!));
     }
 
     [Fact]

@@ -343,7 +343,7 @@ namespace WhaleLibrary.Command
                 return true;  // 着手がないので問い合わせ不要
 
             // Yes saves, No proceeds without saving, and Cancel aborts. The return value is false
-            // only for Cancel.
+            // for Cancel, and for Yes when the record was not saved.
             var result = MessageBox.Show(
                 TheWhale.MainWindow,
                 "棋譜が変更されていますが、保存しますか？",
@@ -351,10 +351,9 @@ namespace WhaleLibrary.Command
                 MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
             if (result == DialogResult.Yes)
             {
-                // Save As runs through the command so its own dialog and error handling apply. If
-                // the user cancels that file dialog, this method still returns true and the caller
-                // goes on to discard the record.
-                CommandUtil.ExecuteCommand(SaveAsFile, null);
+                // Save As runs with its own dialog and error handling. If the user cancels that
+                // file dialog or the save fails, the caller keeps the record.
+                return SaveAsFile.CanExecute(null) && ExecuteSaveAsFile(null!, null!);
             }
 
             return result != DialogResult.Cancel;
@@ -368,10 +367,10 @@ namespace WhaleLibrary.Command
 
             var tree = KifuReader.Load(filePath);
             // SetTree clears RepresentFilePath when resetRepresentaionPath is true. The path is
-            // therefore assigned afterwards, which makes the loaded file the overwrite target. The
-            // order must stay this way.
-            SetTree(tree, askForSave, resetRepresentaionPath: true);
-            TheWhale.MainViewModel.RepresentFilePath = filePath;
+            // therefore assigned afterwards, and only when the tree was set, which makes the loaded
+            // file the overwrite target. The order must stay this way.
+            if (SetTree(tree, askForSave, resetRepresentaionPath: true))
+                TheWhale.MainViewModel.RepresentFilePath = filePath;
         }
         /// <summary>棋譜ファイルを文字列から読み込む</summary>
         public static void LoadFromKifu(string text, bool askForSave = true)
@@ -398,7 +397,7 @@ namespace WhaleLibrary.Command
         }
 
         /// <summary>引数のツリーを現在開いている棋譜とする</summary>
-        public static void SetTree(MoveNodeTree newTree, bool askForSave=true, bool resetRepresentaionPath = true)
+        public static bool SetTree(MoveNodeTree newTree, bool askForSave=true, bool resetRepresentaionPath = true)
         {
             // The null check comes before the save prompt, so a bad argument throws without asking
             // the user anything.
@@ -406,7 +405,7 @@ namespace WhaleLibrary.Command
 
             // 認識している棋譜に変更がある場合のみ確認する
             if (askForSave && !AskForSave())
-                return;
+                return false;
 
             var vm = TheWhale.MainViewModel;
             try
@@ -437,16 +436,17 @@ namespace WhaleLibrary.Command
             catch (Exception ex)
             {
                 ex.ShowError("棋譜ファイルの読み込みに失敗しました(￣ω￣;)");
-                return;
+                return false;
             }
             finally
             {
                 vm.SetBusy(false);
             }
+            return true;
         }
 
         /// <summary>棋譜ファイルを出力する</summary>
-        public static void SaveKifu(string filePath)
+        public static bool SaveKifu(string filePath)
         {
             // The format comes from the file path, so the chosen extension decides which writer is
             // used.
@@ -455,11 +455,12 @@ namespace WhaleLibrary.Command
             // Files are always written in Shift_JIS through Util.SJisEncoding, and any existing
             // file is truncated because append is false.
             using var sw = new StreamWriter(filePath, append: false, Util.SJisEncoding);
-            SaveKifu(sw, format);
-
-            // This runs after SaveKifu(TextWriter, ...) returns. That method catches and shows its
-            // own errors, so the path is set even when writing failed.
+            // SaveKifu(TextWriter, ...) catches and shows its own errors; the path is set only when
+            // writing succeeded.
+            if (!SaveKifu(sw, format))
+                return false;
             TheWhale.MainViewModel.RepresentFilePath = filePath;
+            return true;
         }
 
         /// <summary>指定に応じてコメントや読み筋を取り除いた棋譜データを用意する</summary>
@@ -498,7 +499,7 @@ namespace WhaleLibrary.Command
         }
 
         /// <summary>棋譜ファイルを出力する</summary>
-        public static void SaveKifu(TextWriter writer, KifuFormat format)
+        public static bool SaveKifu(TextWriter writer, KifuFormat format)
         {
             // A null writer throws before the busy flag is set, so the flag cannot stay set.
             if (writer is null) throw new ArgumentNullException(nameof(writer));
@@ -518,12 +519,13 @@ namespace WhaleLibrary.Command
             catch (Exception ex)
             {
                 ex.ShowError("棋譜ファイルの出力に失敗しました(￣ω￣;)");
-                return;
+                return false;
             }
             finally
             {
                 vm.SetBusy(false);
             }
+            return true;
         }
 
         public static void SetClipboardText(string? text)
@@ -632,9 +634,9 @@ namespace WhaleLibrary.Command
 
         /// <summary>棋譜ファイルを名前を付けて保存する</summary>
         public static readonly ICommand SaveAsFile
-          = new RelayCommand(ExecuteSaveAsFile, CanExecuteCommandBase);
+          = new RelayCommand((sender, e) => ExecuteSaveAsFile(sender, e), CanExecuteCommandBase);
 
-        private static void ExecuteSaveAsFile(object sender, ExecutedRelayEventArgs e)
+        private static bool ExecuteSaveAsFile(object sender, ExecutedRelayEventArgs e)
         {
             try
             {
@@ -653,14 +655,14 @@ namespace WhaleLibrary.Command
                     DereferenceLinks = false,
                 };
                 if (sfd.ShowDialog() != DialogResult.OK)
-                    return;
+                    return false;
 
-                SaveKifu(sfd.FileName);
+                return SaveKifu(sfd.FileName);
             }
             catch (Exception ex)
             {
                 ex.ShowError("棋譜ファイルの保存に失敗しました(￣ω￣;)");
-                return;
+                return false;
             }
         }
 
@@ -670,11 +672,10 @@ namespace WhaleLibrary.Command
         private static void ExecuteCopyKifuAsKif(object sender, ExecutedRelayEventArgs e)
         {
             // This does not catch errors itself. SaveKifu shows its own write errors, and on
-            // failure the clipboard receives whatever was written before the failure, which may be
-            // empty and so clears it.
+            // failure the clipboard is left as it was.
             using var sw = new StringWriter();
-            SaveKifu(sw, KifuFormat.Kif);
-            SetClipboardText(sw.ToString());
+            if (SaveKifu(sw, KifuFormat.Kif))
+                SetClipboardText(sw.ToString());
         }
 
         /// <summary>棋譜を ki2 形式でコピーする</summary>
@@ -684,8 +685,8 @@ namespace WhaleLibrary.Command
         private static void ExecuteCopyKifuAsKi2(object sender, ExecutedRelayEventArgs e)
         {
             using var sw = new StringWriter();
-            SaveKifu(sw, KifuFormat.Ki2);
-            SetClipboardText(sw.ToString());
+            if (SaveKifu(sw, KifuFormat.Ki2))
+                SetClipboardText(sw.ToString());
         }
 
         /// <summary>棋譜を csa 形式でコピーする</summary>
@@ -695,8 +696,8 @@ namespace WhaleLibrary.Command
         private static void ExecuteCopyKifuAsCsa(object sender, ExecutedRelayEventArgs e)
         {
             using var sw = new StringWriter();
-            SaveKifu(sw, KifuFormat.Csa);
-            SetClipboardText(sw.ToString());
+            if (SaveKifu(sw, KifuFormat.Csa))
+                SetClipboardText(sw.ToString());
         }
 
         /// <summary>局面を kif 形式でコピーする</summary>

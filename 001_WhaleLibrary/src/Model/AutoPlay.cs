@@ -312,8 +312,9 @@ namespace WhaleLibrary.Model
 					this.moveArrowList = ShogiElement.MoveArrowList;
 				}
 
-				// Returns the view to the real board, dropping the imagined position.
+				// Returns the view to the real board, dropping the imagined position and its arrow.
 				TheWhale.NodeTree.ViewBoard = TheWhale.NodeTree.Board.Clone(true);
+				ShogiElement.AutoPlayArrowList = null;
 				ShogiElement.MoveArrowList = this.moveArrowList;
 			}
 

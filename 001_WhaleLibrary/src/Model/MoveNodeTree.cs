@@ -253,7 +253,7 @@ namespace WhaleLibrary.Model {
                 // old branch and miss the new node.
                 this.MakeSelected(node);
                 this.CurrNode = node;
-                this.ViewBoard = node.Board;
+                this.ViewBoard = node.Board?.Clone(true);
                 // This assumes the node's MoveCount equals its position in the list.
                 this.NodeListIndex = node.MoveCount;
                 if (updateList)

@@ -202,6 +202,8 @@ namespace WhaleLibrary.Usi
 				Interlocked.Exchange(ref thinkCallback, null);
 				DisposeTimer(ref this.stateChangeTimer);
 				DisposeTimer(ref thinkTimer);
+				isStateChanging = false;
+				isThinking = false;
 				State = UsiEngineState.Initial;
 			}
 			// Raised after State is Initial, so handlers already see the engine as disconnected.
@@ -494,7 +496,7 @@ namespace WhaleLibrary.Usi
 		{
 			lock (SyncRoot)
 			{
-				// The flag stays set until EndGoState or the timeout clears it.
+				// The flag stays set until EndGoState, the timeout or a disconnect clears it.
 				if (isStateChanging)
 				{
 					//状態遷移中にまた状態遷移させようとしている場合、

@@ -47,9 +47,12 @@ public sealed class UsiEngineHolder : NotifyObject
 				error = e.Exception;
 				ev.Set();
 			});
-			// A timeout throws while the engine is still running, and the callback may still fire
-			// after this method returns.
-			if (!ev.Wait(engineData.StateChangeTimeout)) throw new TimeoutException("思考エンジンの初期化がタイムアウトしました。");
+			// On a timeout the engine is disposed, which stops its process, before the exception is thrown.
+			if (!ev.Wait(engineData.StateChangeTimeout))
+			{
+				engine?.Dispose();
+				throw new TimeoutException("思考エンジンの初期化がタイムアウトしました。");
+			}
 			if (error != null) throw new AggregateException(error);
 		}
 		return engine;
@@ -94,10 +97,13 @@ public sealed class UsiEngineHolder : NotifyObject
 
 	void DisconnectCreatingEngine()
 	{
-		if (creatingEngine != null)
+		using (LazyLock())
 		{
-			creatingEngine.Disconnect(true);
-			creatingEngine = null!;
+			if (creatingEngine != null)
+			{
+				creatingEngine.Disconnect(true);
+				creatingEngine = null!;
+			}
 		}
 	}
 
@@ -138,6 +144,11 @@ public sealed class UsiEngineHolder : NotifyObject
 				waitEvent.Reset();
 				creatingEngine.GoState(UsiEngineState.UsiOk, (_, e) =>
 				{
+					// A callback of an engine that a later StartInit or Disconnect has let go of is dropped.
+					using (LazyLock())
+					{
+						if (creatingEngine != engine) return;
+					}
 					var callEvt = true;
 					if (e.Exception != null)
 					{

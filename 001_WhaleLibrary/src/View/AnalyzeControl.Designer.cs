@@ -49,6 +49,11 @@ namespace WhaleLibrary.View
             {
                 components.Dispose();
             }
+            if (disposing && TheWhale.NodeTree != null)
+            {
+                TheWhale.NodeTree.InfoUpdated -= NodeTree_Updated;
+                TheWhale.NodeTree.CurrNodeChanged -= NodeTree_Updated;
+            }
             base.Dispose(disposing);
         }
 

@@ -39,8 +39,8 @@ namespace WhaleLibrary.View
 
             if (TheWhale.NodeTree != null)
             {
-                TheWhale.NodeTree.InfoUpdated += (_, _) => { ReportListUpdated(); };
-                TheWhale.NodeTree.CurrNodeChanged += (_, _) => { ReportListUpdated(); };
+                TheWhale.NodeTree.InfoUpdated += NodeTree_Updated;
+                TheWhale.NodeTree.CurrNodeChanged += NodeTree_Updated;
             }
 
             if (model != null)
@@ -128,6 +128,8 @@ namespace WhaleLibrary.View
             this.bindings.Add(this.MoveColumn, nameof(this.MoveColumn.Visible), this.model, nameof(this.model.VisibleCurrMoveColumn), BindingMode.OneWay);
             this.bindings.Add(this.PVSeqColumn, nameof(this.PVSeqColumn.Visible), this.model, nameof(this.model.VisiblePVSeqColumn), BindingMode.OneWay);
         }
+
+        private void NodeTree_Updated(object? sender, EventArgs e) => ReportListUpdated();
 
         public void ReportListUpdated()
         {

@@ -214,6 +214,7 @@ namespace WhaleLibrary.View
 			{
 				components.Dispose();
 			}
+			if (disposing && this.tree != null) this.tree.NodeListChanged -= this.kifuList_KifuListUpdated;
 			base.Dispose(disposing);
 		}
 

@@ -24,8 +24,8 @@ namespace WhaleWatcher.AppModes
         throw new ArgumentNullException("engines");
       try
       {
-        // If NextMode fails, the new instance does not become Current, and the catch only reports
-        // the error.
+        // If NextMode fails, it disposes the new instance itself, and the catch only reports the
+        // error.
         AppMode.NextMode(new AppAnalyzeMode(engines), false);
       }
       catch (Exception ex)

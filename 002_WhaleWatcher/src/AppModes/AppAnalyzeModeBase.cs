@@ -61,6 +61,7 @@ namespace WhaleWatcher.AppModes
 
 		private readonly object stopListLock = new();
 		private readonly bool[] stopList;
+		private readonly bool[] restartList;
 		private readonly AnalyzeViewModel model;
 		private readonly List<UsiEngine> engineList = new();
 		private List<UsiPriorityReport> reportList; // SigleModeのときのエンジンごとの読み筋
@@ -82,6 +83,7 @@ namespace WhaleWatcher.AppModes
 			// Sized by all given engines, including skipped null engines, so every index from the
 			// report handler fits.
 			stopList = new bool[engines.Count()];
+			restartList = new bool[stopList.Length];
 			reportList = new List<UsiPriorityReport>();
 
 			engines.ForEachWithIndex(new Action<UsiEngine, int>[]
@@ -119,6 +121,7 @@ namespace WhaleWatcher.AppModes
 		{
 			if (disposing)
 			{
+				model.RemovePropertyChangedHandler(nameof(AnalyzeViewModel.MultiPVCount), OnMultiPVCountChanged);
 				foreach (var engine in engineList)
 				{
 					if (engine != null)
@@ -359,12 +362,8 @@ namespace WhaleWatcher.AppModes
 					model.IsSingleMode = true;
 					model.UseMultiPV = engine.HasMultiPV;
 					// In single mode a change of MultiPVCount restarts the search so the engine
-					// picks up the new line count.
-					model.AddPropertyChangedHandler(nameof(AnalyzeViewModel.MultiPVCount), (_, __) =>
-					{
-						// 検討エンジンのMultiPVが変更された
-						if (AnalyzeNode != null) StartAnalyze(AnalyzeNode, force: true);
-					});
+					// picks up the new line count. The handler is removed when the mode is disposed.
+					model.AddPropertyChangedHandler(nameof(AnalyzeViewModel.MultiPVCount), OnMultiPVCountChanged);
 				}
 				else
 				{
@@ -397,6 +396,12 @@ namespace WhaleWatcher.AppModes
 				TheWhale.MainViewModel.SetBusy(false);
 				throw;
 			}
+		}
+
+		private void OnMultiPVCountChanged(object sender, EventArgs e)
+		{
+			// 検討エンジンのMultiPVが変更された
+			if (AnalyzeNode != null) StartAnalyze(AnalyzeNode, force: true);
 		}
 
 		private void OnEngineFailed(UsiEngine engine)
@@ -503,13 +508,18 @@ namespace WhaleWatcher.AppModes
 				lock (stopListLock)
 				{
 					// A stop already in progress for this engine ends here, so StopThink is never
-					// sent twice before OnEngineStopped clears the flag.
-					if (stopList[index]) return;
+					// sent twice before OnEngineStopped clears the flag; a restart asked for meanwhile
+					// is made when that stop ends.
+					if (stopList[index])
+					{
+						restartList[index] |= restart;
+						return;
+					}
 
 					stopList[index] = true;
 					// The board is copied now, for a restart after the mode has let go of
 					// AnalyzeNode; otherwise the restart takes the node requested last.
-					Board b = AnalyzeNode.Board.Clone(false);
+					Board b = AnalyzeNode?.Board.Clone(false);
 					EngineList[index].StopThink((_, __) =>
 					{
 						OnEngineStopped(index, restart, b);
@@ -534,8 +544,9 @@ namespace WhaleWatcher.AppModes
 					usi.SendMultiPV(model.IsSingleMode ? model.MultiPVCount : 1);
 				}
 
-				if (restart)
+				if (restart || restartList[index])
 				{
+					restartList[index] = false;
 					engine.StartThinkInfinite(AnalyzeNode?.Board.Clone(false) ?? board, (_, e) =>
 					{
 						OnThinkEnd(index, e);
@@ -578,8 +589,8 @@ namespace WhaleWatcher.AppModes
 			UsiThinkReport report = preport.Report;
 			if (string.IsNullOrEmpty(report?.EngineName))
 				return;
-			// A PV of one move or none has nothing to replay.
-			if (report.PVSeq == null || report.PVSeq.Count <= 1)
+			// A PV of one move or none has nothing to replay, and one without a score has no label.
+			if (report.PVSeq == null || report.PVSeq.Count <= 1 || report.Score == null)
 				return;
 			// Lines beyond the current MultiPV count are left over from an older setting and are
 			// not replayed.

@@ -486,9 +486,12 @@ namespace WhaleWatcher.AppModes
         {
             // The guard lets only the first game-over or error take effect. Later calls, for
             // example a time-up that races a resignation, do nothing.
-            if (IsDisposed || !inTheGame)
-                return;
-            inTheGame = false;
+            using (LazyLock())
+            {
+                if (IsDisposed || !inTheGame)
+                    return;
+                inTheGame = false;
+            }
             moveTimer.Change(Timeout.Infinite, Timeout.Infinite);
 
             if (result == GameResult.Win || result == GameResult.Lose)
@@ -517,17 +520,23 @@ namespace WhaleWatcher.AppModes
         }
         private void OnGameError(Exception ex, string message)
         {
-            if (IsDisposed || !inTheGame)
-                return;
-            inTheGame = false;
+            using (LazyLock())
+            {
+                if (IsDisposed || !inTheGame)
+                    return;
+                inTheGame = false;
+            }
             GameOverEngines(GameResult.Lose);
             ModeUtil.OnError(ex, message);
         }
         private void OnGameError(string message)
         {
-            if (IsDisposed || !inTheGame)
-                return;
-            inTheGame = false;
+            using (LazyLock())
+            {
+                if (IsDisposed || !inTheGame)
+                    return;
+                inTheGame = false;
+            }
             GameOverEngines(GameResult.Lose);
             ModeUtil.OnError(message);
         }

@@ -82,8 +82,8 @@ namespace WhaleWatcher.AppModes
         {
             FormsUtil.UIProcess(() =>
             {
-                // If the mode changed while the timer was pending, the tick is ignored.
-                if (CurrentType != this.ModeType)
+                // If this mode was left while the timer was pending, the tick is ignored.
+                if (Current != this)
                     return;
 
                 var currNode = TheWhale.NodeTree.CurrNode;

@@ -48,23 +48,32 @@ public abstract class AppMode : NotifyObject, IDisposable
     /// <param name="force">trueなら次のモードの開始確認(保存の確認など)を行いません。</param>
     /// <remarks>
     /// 開始確認で断られたときは今のモードのままで、次のモードはここで破棄します。
+    /// 次のモードになる前に例外が出たときは、次のモードを破棄してから例外を投げ直します。
     /// 開始中に例外が出たときは、次のモードを終了してから例外を投げ直します。
     /// </remarks>
     public static void NextMode(AppMode? next, bool force)
     {
         next ??= new IdleMode();
-        if (!force && !next.OnCheckStartMode())
+        try
+        {
+            if (!force && !next.OnCheckStartMode())
+            {
+                next.Dispose();
+                return;
+            }
+
+            var old = Current;
+            if (old != null)
+            {
+                old.IsModeStarted = false;
+                old.OnModeStopped();
+                old.Dispose();
+            }
+        }
+        catch
         {
             next.Dispose();
-            return;
-        }
-
-        var old = Current;
-        if (old != null)
-        {
-            old.IsModeStarted = false;
-            old.OnModeStopped();
-            old.Dispose();
+            throw;
         }
 
         Current = next;

@@ -305,14 +305,14 @@ namespace WhaleWatcher.AppModes
     private static void SetTime(MoveNodeTree tree, MoveNode? lastMainNode, TimeSpan? offset = null)
     {
       var timeManager = TheWhale.TimeManager;
-      var lastTurn = lastMainNode?.Move?.Colour ?? Colour.Black;
+      var lastTurn = lastMainNode?.Move?.Colour ?? lastMainNode?.Board?.Turn.Flip() ?? Colour.Black;
       var header = tree.Header;
       timeManager.StopThinkingTime();
       // A stopwatch time type has no byoyomi.
       var byoyomiTime = (header.TimeType == "ストップウォッチ") ? TimeSpan.Zero : header.ByoyomiTime;
       // The side that made the last move is charged with that node's TotalDuration. The other side
-      // gets the parent's total. With no last move the colour defaults to Black, so White's clock
-      // is the one started.
+      // gets the parent's total. With no last move the side not to move counts as the last mover,
+      // so the clock of the side to move is the one started.
       timeManager.InitThinkTime(lastTurn, header.AllotedTime, byoyomiTime, lastMainNode?.TotalDuration);
       timeManager.InitThinkTime(
         lastTurn.Flip(), header.AllotedTime, byoyomiTime, lastMainNode?.Parent?.TotalDuration);

@@ -542,9 +542,9 @@ namespace WhaleWatcher.Command
     {
       CanExecuteCommandBase(sender, e);
       MoveNode currNode = TheWhale.NodeTree.CurrNode;
-      // Enabled only on a side branch. The root node counts as neither, so it cannot return to the
-      // main line.
-      e.CanExecute = !currNode.IsMain && !currNode.IsRoot;
+      // Enabled, when the mode allows it, only on a side branch. The root node counts as neither,
+      // so it cannot return to the main line.
+      e.CanExecute = e.CanExecute && !currNode.IsMain && !currNode.IsRoot;
     }
     private static void ExecuteReturnToMain(object sender, ExecutedRelayEventArgs e)
     {

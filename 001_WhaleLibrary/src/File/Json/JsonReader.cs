@@ -54,7 +54,8 @@ namespace WhaleLibrary.File.Json
         {
             // A null reader fails here, before anything is read.
             if (reader == null) { throw new ArgumentNullException(nameof(reader)); }
-            JsonGame game = JsonGame.Load(reader.ReadToEnd());
+            JsonGame game = JsonGame.Load(reader.ReadToEnd())
+                ?? throw new FileFormatException("JSON形式の棋譜が正しくありません。");
             var tree = new MoveNodeTree();
             SetHeader(tree, game);
             AddMoveNodes(tree, game);

@@ -172,6 +172,7 @@ public partial class WatchDialog : Form
         catch (Exception ex)
         {
             Ragnarok.Forms.DialogUtil.ShowError(ex, "ダイアログの開始に失敗しました。");
+            this.DialogResult = DialogResult.None;
         }
     }
 
