@@ -198,8 +198,13 @@ public class UsiTests
         var silent = UsiEngineData.CreateEngine(new UsiConnectData("/bin/sleep", arguments: "3600.25"));
         silent.StateChangeTimeout = TimeSpan.FromSeconds(1);
         Assert.Throws<TimeoutException>(() => UsiEngineHolder.Create(silent, "N"));
-        Assert.DoesNotContain(Directory.GetDirectories("/proc"), e =>
-            File.Exists(e + "/cmdline") && File.ReadAllText(e + "/cmdline").Contains("3600.25"));
+        // Kill is not waited for, so the process may take a moment to go.
+        static bool Running(string dir)
+        {
+            try { return File.ReadAllText(dir + "/cmdline").Contains("3600.25"); }
+            catch (IOException) { return false; }
+        }
+        Assert.True(SpinWait.SpinUntil(() => !Directory.GetDirectories("/proc").Any(Running), Wait));
     }
 
     /// <summary>
