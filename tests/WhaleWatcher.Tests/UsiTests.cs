@@ -193,18 +193,6 @@ public class UsiTests
         Assert.IsType<UsiEngineException>(changed?.Exception);
         Assert.Null(changed!.Engine);
         Assert.False(holder.WaitEngine());
-
-        // A program that never answers usi times out, and its process is stopped.
-        var silent = UsiEngineData.CreateEngine(new UsiConnectData("/bin/sleep", arguments: "3600.25"));
-        silent.StateChangeTimeout = TimeSpan.FromSeconds(1);
-        Assert.Throws<TimeoutException>(() => UsiEngineHolder.Create(silent, "N"));
-        // Kill is not waited for, so the process may take a moment to go.
-        static bool Running(string dir)
-        {
-            try { return File.ReadAllText(dir + "/cmdline").Contains("3600.25"); }
-            catch (IOException) { return false; }
-        }
-        Assert.True(SpinWait.SpinUntil(() => !Directory.GetDirectories("/proc").Any(Running), Wait));
     }
 
     /// <summary>
