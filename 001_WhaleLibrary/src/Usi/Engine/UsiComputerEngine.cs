@@ -133,7 +133,8 @@ public sealed class UsiComputerEngine : UsiEngine
 		{
 			// 切断で閉じられた出力
 		}
-		Disconnect();
+		// 切断の後(再接続の後も)は、このプロセスの終わりで新しい接続を切りません。
+		if (process == p) Disconnect();
 	}
 
 	private void Receive(string line)
