@@ -17,59 +17,58 @@ public static class KifPVInfo
         // Index is zero-based but is written one-based, and ParseVersion2 subtracts one again.
         items.Add($"候補{((index ?? pvInfo.Index) + 1)}");
 
-        var tmpItems = items;
         if (pvInfo.AnalyzeTime != TimeSpan.Zero)
         {
             var t1 = pvInfo.AnalyzeTime.TotalSeconds;
             // For example, 125.5 s gives m1 = 2 and s1 = 5.5, written as "02:05.5".
             var m1 = (int)Math.Floor(t1 / 60);
             var s1 = t1 - (m1 * 60);
-            tmpItems.Add("時間");              //ラベル
-            tmpItems.Add($"{m1:00}:{s1:00.#}");     //時間
+            items.Add("時間");              //ラベル
+            items.Add($"{m1:00}:{s1:00.#}");     //時間
         }
         if (!string.IsNullOrEmpty(pvInfo.EngineName))
         {
-            tmpItems.Add("エンジン");       //ラベル
+            items.Add("エンジン");       //ラベル
             // Spaces become ideographic spaces because Parse splits on " ", so a spaced engine
             // name would break into several tokens and the labels after it would be misread.
-            tmpItems.Add(pvInfo.EngineName.Replace(" ", "\u3000"));      //エンジン名
+            items.Add(pvInfo.EngineName.Replace(" ", "\u3000"));      //エンジン名
         }
         if (pvInfo.MultiPV > 0)
         {
-            tmpItems.Add("MultiPV");       //ラベル
-            tmpItems.Add(pvInfo.MultiPV.ToString());        //MultiPV値
+            items.Add("MultiPV");       //ラベル
+            items.Add(pvInfo.MultiPV.ToString());        //MultiPV値
         }
         var depthStr = pvInfo.Depth + "/" + pvInfo.SelDepth;
         if (depthStr != "/")
         {
-            tmpItems.Add("深さ");       //ラベル
-            tmpItems.Add(depthStr);      //深さ
+            items.Add("深さ");       //ラベル
+            items.Add(depthStr);      //深さ
         }
         if (pvInfo.Nodes > 0)
         {
-            tmpItems.Add("ノード数");       //ラベル
-            tmpItems.Add(pvInfo.Nodes.ToString());        //ノード数
+            items.Add("ノード数");       //ラベル
+            items.Add(pvInfo.Nodes.ToString());        //ノード数
         }
         if (pvInfo.Nps > 0)
         {
-            tmpItems.Add("NPS");       //ラベル
-            tmpItems.Add(pvInfo.Nps.ToString());        //NPS
+            items.Add("NPS");       //ラベル
+            items.Add(pvInfo.Nps.ToString());        //NPS
         }
         if (pvInfo.Score != null)
         {
             var label = pvInfo.Score.ScoreType == ScoreType.Value ? "評価値" : "MATE";
-            tmpItems.Add(label);       //ラベル
-            tmpItems.Add(pvInfo.Score.Absolute.ToString());        //評価値
+            items.Add(label);       //ラベル
+            items.Add(pvInfo.Score.Absolute.ToString());        //評価値
         }
         if (pvInfo.MoveList?.Any() == true)
         {
             var value = pvInfo.MoveList!.Select(e => e.ToString());
-            tmpItems.Add("読み筋");       //読み筋
+            items.Add("読み筋");       //読み筋
             // Moves are joined with no separator; ParsePVInfo splits them again by how much text
             // each parsed move consumed.
-            tmpItems.Add(string.Join("", value));        //読み筋
+            items.Add(string.Join("", value));        //読み筋
         }
-        return string.Join(" ", tmpItems);
+        return string.Join(" ", items);
     }
 
     public static PVInfo? Parse(Board board, string? line)
