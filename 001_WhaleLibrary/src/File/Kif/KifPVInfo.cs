@@ -19,12 +19,12 @@ public static class KifPVInfo
 
         if (pvInfo.AnalyzeTime != TimeSpan.Zero)
         {
-            var t1 = pvInfo.AnalyzeTime.TotalSeconds;
-            // For example, 125.5 s gives m1 = 2 and s1 = 5.5, written as "02:05.5".
-            var m1 = (int)Math.Floor(t1 / 60);
-            var s1 = t1 - (m1 * 60);
+            var totalSeconds = pvInfo.AnalyzeTime.TotalSeconds;
+            // For example, 125.5 s gives minutes = 2 and seconds = 5.5, written as "02:05.5".
+            var minutes = (int)Math.Floor(totalSeconds / 60);
+            var seconds = totalSeconds - (minutes * 60);
             items.Add("時間");              //ラベル
-            items.Add($"{m1:00}:{s1:00.#}");     //時間
+            items.Add($"{minutes:00}:{seconds:00.#}");     //時間
         }
         if (!string.IsNullOrEmpty(pvInfo.EngineName))
         {
@@ -62,11 +62,11 @@ public static class KifPVInfo
         }
         if (pvInfo.MoveList?.Any() == true)
         {
-            var value = pvInfo.MoveList!.Select(e => e.ToString());
+            var moveTexts = pvInfo.MoveList!.Select(e => e.ToString());
             items.Add("読み筋");       //読み筋
             // Moves are joined with no separator; ParsePVInfo splits them again by how much text
             // each parsed move consumed.
-            items.Add(string.Join("", value));        //読み筋
+            items.Add(string.Join("", moveTexts));        //読み筋
         }
         return string.Join(" ", items);
     }
