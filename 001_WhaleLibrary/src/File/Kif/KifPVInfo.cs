@@ -64,7 +64,7 @@ public static class KifPVInfo
         {
             var moveTexts = pvInfo.MoveList!.Select(e => e.ToString());
             items.Add("読み筋");       //読み筋
-            // Moves are joined with no separator; ParsePVInfo splits them again by how much text
+            // Moves are joined with no separator; ParsePVMoves splits them again by how much text
             // each parsed move consumed.
             items.Add(string.Join("", moveTexts));        //読み筋
         }
@@ -101,7 +101,7 @@ public static class KifPVInfo
         if (score == null)
             return null;
         var pvStr = string.Join("", splits.Skip(1));
-        var moveList = ParsePVInfo(board, pvStr).ToList();
+        var moveList = ParsePVMoves(board, pvStr).ToList();
         return new PVInfo { Index = 0, Score = score, MoveList = moveList };
     }
     static PVInfo? ParseVersion2(Board board, string[] splits)
@@ -192,7 +192,7 @@ public static class KifPVInfo
                     // The line of moves always takes every remaining token, so it must be the last
                     // label.
                     var pvStr = string.Join("", splits.Skip(i));
-                    pvInfo.MoveList = ParsePVInfo(board, pvStr).ToList();
+                    pvInfo.MoveList = ParsePVMoves(board, pvStr).ToList();
                     i = splits.Length;
                     break;
                 }
@@ -203,7 +203,7 @@ public static class KifPVInfo
             return null;
         return pvInfo;
     }
-    static IEnumerable<Move> ParsePVInfo(Board board, string pvStr)
+    static IEnumerable<Move> ParsePVMoves(Board board, string pvStr)
     {
         if (string.IsNullOrEmpty(pvStr))
             yield break;
