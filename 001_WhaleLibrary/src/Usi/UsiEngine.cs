@@ -792,18 +792,18 @@ namespace WhaleLibrary.Usi
 			if (IsDisposed)
 				throw new ObjectDisposedException("UsiEngine");
 
-			bool flag = false;
+			bool wasThinking = false;
 			using (LazyLock())
 			{
 				if (this.isThinking)
 				{
 					// Added alongside any existing handler, so both are told the result.
 					thinkCallback += callback;
-					flag = true;
+					wasThinking = true;
 				}
 			}
 			// When not thinking, the callback completes at once without contacting the engine.
-			if (flag)
+			if (wasThinking)
 				OnMoveImmediate();
 			else
 				callback.SafeRaiseEvent(this, new UsiThinkEventArgs(true));
