@@ -732,12 +732,12 @@ namespace WhaleLibrary.Usi
 
 		private void FireThinkCallback(UsiThinkEventArgs e)
 		{
-			EventHandler<UsiThinkEventArgs> f;
+			EventHandler<UsiThinkEventArgs> callback;
 			using (LazyLock())
 			{
-				f = Interlocked.Exchange(ref thinkCallback, null);
+				callback = Interlocked.Exchange(ref thinkCallback, null);
 			}
-			f.SafeRaiseEvent(this, e);
+			callback.SafeRaiseEvent(this, e);
 		}
 
 		/// <summary>
@@ -745,7 +745,7 @@ namespace WhaleLibrary.Usi
 		/// </summary>
 		protected void EndThink(UsiThinkEventArgs e)
 		{
-			EventHandler<UsiThinkEventArgs> f;
+			EventHandler<UsiThinkEventArgs> callback;
 			using (LazyLock())
 			{
 				if (!isThinking)
@@ -756,13 +756,13 @@ namespace WhaleLibrary.Usi
 				PonderingMove = null;
 				isThinking = false;
 				// Exchange means only one of EndThink and ThinkTimerCallback delivers the result.
-				f = Interlocked.Exchange(ref thinkCallback, null);
+				callback = Interlocked.Exchange(ref thinkCallback, null);
 			}
 
 			//ログ出力
 			Log.Info("{0}> think ended", this.LogName);
 
-			f.SafeRaiseEvent(this, e);
+			callback.SafeRaiseEvent(this, e);
 		}
 
 		/// <summary>
@@ -770,7 +770,7 @@ namespace WhaleLibrary.Usi
 		/// </summary>
 		private void ThinkTimerCallback()
 		{
-			EventHandler<UsiThinkEventArgs> e;
+			EventHandler<UsiThinkEventArgs> callback;
 			using (LazyLock())
 			{
 				// EndThink already finished this search.
@@ -779,9 +779,9 @@ namespace WhaleLibrary.Usi
 				PonderingMove = null;
 				// Once cleared here, a later EndThink from the engine throws.
 				isThinking = false;
-				e = Interlocked.Exchange(ref thinkCallback, null);
+				callback = Interlocked.Exchange(ref thinkCallback, null);
 			}
-			e.SafeRaiseEvent(this, new UsiThinkEventArgs(new TimeoutException()));
+			callback.SafeRaiseEvent(this, new UsiThinkEventArgs(new TimeoutException()));
 		}
 
 		/// <summary>
