@@ -446,11 +446,11 @@ namespace WhaleLibrary.Usi
 		{
 			get
 			{
-				var m = PonderOption;
-				if (m == null)
+				var option = PonderOption;
+				if (option == null)
 					return false;
 				else
-					return m.DefaultBool;
+					return option.DefaultBool;
 			}
 		}
 
