@@ -53,9 +53,9 @@ public sealed class UsiEngineData
 	public static UsiEngineData FromEngine(UsiComputerEngine cengine)
 	{
 		if (cengine == null) throw new ArgumentNullException(nameof(cengine));
-		var u = CreateEngine(cengine.ConnectData, cengine.Id);
-		u.Update(cengine);
-		return u;
+		var data = CreateEngine(cengine.ConnectData, cengine.Id);
+		data.Update(cengine);
+		return data;
 	}
 
 	/// <summary>
