@@ -366,10 +366,10 @@ namespace WhaleLibrary.Command
             if (string.IsNullOrEmpty(filePath)) throw new ArgumentNullException(nameof(filePath));
 
             var tree = KifuReader.Load(filePath);
-            // SetTree clears RepresentFilePath when resetRepresentaionPath is true. The path is
+            // SetTree clears RepresentFilePath when resetRepresentationPath is true. The path is
             // therefore assigned afterwards, and only when the tree was set, which makes the loaded
             // file the overwrite target. The order must stay this way.
-            if (SetTree(tree, askForSave, resetRepresentaionPath: true))
+            if (SetTree(tree, askForSave, resetRepresentationPath: true))
                 TheWhale.MainViewModel.RepresentFilePath = filePath;
         }
         /// <summary>棋譜ファイルを文字列から読み込む</summary>
@@ -383,7 +383,7 @@ namespace WhaleLibrary.Command
                 vm.SetBusy(true);
                 // 返還に失敗する可能性がる処理から実施する
                 var tree = KifuReader.LoadFrom(text);
-                SetTree(tree, askForSave, resetRepresentaionPath: true);
+                SetTree(tree, askForSave, resetRepresentationPath: true);
             }
             catch (Exception ex)
             {
@@ -397,7 +397,7 @@ namespace WhaleLibrary.Command
         }
 
         /// <summary>引数のツリーを現在開いている棋譜とする</summary>
-        public static bool SetTree(MoveNodeTree newTree, bool askForSave=true, bool resetRepresentaionPath = true)
+        public static bool SetTree(MoveNodeTree newTree, bool askForSave=true, bool resetRepresentationPath = true)
         {
             // The null check comes before the save prompt, so a bad argument throws without asking
             // the user anything.
@@ -426,9 +426,9 @@ namespace WhaleLibrary.Command
                 if (TheWhale.Settings.KI_ShowLastBoardAfterLoadingKifu)
                     oldTree.SetCurrNode(oldTree.VisitSelectedNodes().Last());
 
-                // When resetRepresentaionPath is true the record is treated as new, so overwrite
+                // When resetRepresentationPath is true the record is treated as new, so overwrite
                 // Save stays disabled until a path is set again.
-                if (resetRepresentaionPath)
+                if (resetRepresentationPath)
                 {
                     vm.RepresentFilePath = null;  // 新規作成扱い
                 }
