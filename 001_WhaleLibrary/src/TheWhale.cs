@@ -246,8 +246,8 @@ namespace WhaleLibrary
 			{
 				// Gathering the info and writing the file are both inside the try. Any failure is
 				// only logged, so the caller is never told.
-				var openGLIngo = Misc.ShowAnalyze();
-				System.IO.File.WriteAllText(path, openGLIngo);
+				var openGLInfo = Misc.ShowAnalyze();
+				System.IO.File.WriteAllText(path, openGLInfo);
 			}
 			catch (Exception ex)
 			{
