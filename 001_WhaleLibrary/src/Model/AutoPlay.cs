@@ -149,9 +149,9 @@ namespace WhaleLibrary.Model
 			var nodeTree = TheWhale.NodeTree;
 
 			bool result = true;
-			// Despite the name, isLimited is true when the step may proceed: either no cap
+			// isWithinLimit is true when the step may proceed: either no cap
 			// (negative MaxMoveCount) or fewer than MaxMoveCount steps taken so far.
-			bool isLimited = (MaxMoveCount < 0 || moveIndex < MaxMoveCount);
+			bool isWithinLimit = (MaxMoveCount < 0 || moveIndex < MaxMoveCount);
 
 			switch (AutoPlayType)
 			{
@@ -160,7 +160,7 @@ namespace WhaleLibrary.Model
 				// points at the next move; SetMoveArrow below relies on that to draw the upcoming
 				// move.
 				var move = (moveIndex < moveList.Count) ? moveList[moveIndex++] : null;	//moveListの最後までいったらMoveはnull
-				if (move != null && isLimited)
+				if (move != null && isWithinLimit)
 				{
 					if (this.IsImportant)
 					{
@@ -181,9 +181,9 @@ namespace WhaleLibrary.Model
 				}
 				break;
 			case AutoPlayType.Undo:
-				if (nodeTree.CanUndo && isLimited)
+				if (nodeTree.CanUndo && isWithinLimit)
 				{
-					// Undo and Redo have no move list; moveIndex only counts steps so isLimited
+					// Undo and Redo have no move list; moveIndex only counts steps so isWithinLimit
 					// can stop at MaxMoveCount.
 					++moveIndex;
 					nodeTree.Undo();
@@ -194,7 +194,7 @@ namespace WhaleLibrary.Model
 				}
 				break;
 			case AutoPlayType.Redo:
-				if (nodeTree.CanRedo && isLimited)
+				if (nodeTree.CanRedo && isWithinLimit)
 				{
 					++moveIndex;
 					nodeTree.Redo();
