@@ -13,7 +13,7 @@ namespace WhaleLibrary.Model
 	{
 		#region 定数・変数
 		private readonly AutoPlayManager manager;
-		private int prevIndex = -1;
+		private int prevPriority = -1;
 		#endregion
 
 		#region プロパティ・データソース
@@ -61,20 +61,20 @@ namespace WhaleLibrary.Model
 
 			// Starting just after the last pick rotates priorities instead of always choosing the
 			// lowest number. Initially -1 is below min, so the first pick starts at min.
-			var index = this.prevIndex;
+			var priority = this.prevPriority;
 			for (int i = 0; i < range; ++i)
 			{
-				index = CircularIndex(index + 1, minPriority, maxPriority);
+				priority = CircularIndex(priority + 1, minPriority, maxPriority);
 
 				// If several plays share a priority, only the first in the list can ever be
 				// picked.
-				var autoPlay = autoPlayList.FirstOrDefault(e => index == e.Priority);
+				var autoPlay = autoPlayList.FirstOrDefault(e => priority == e.Priority);
 				// Plays shorter than the manager's minimum are skipped, and the chosen one gets
 				// its cap replaced by the manager's maximum.
 				if (autoPlay != null && autoPlay.MaxMoveCount >= this.manager.AutoPlayMinimumMoveCount)
 				{
 					autoPlay.MaxMoveCount = this.manager.AutoPlayMaximumMoveCount;
-					this.prevIndex = autoPlay.Priority;
+					this.prevPriority = autoPlay.Priority;
 					return autoPlay;
 				}
 			}
