@@ -31,8 +31,8 @@ namespace WhaleLibrary.Model {
                 else {
                     // At a fork or a leaf every child subtree is visited in depth-first order; a
                     // leaf has no children, so the walk ends.
-                    foreach (MoveNode newNode in subRoot.Children)
-                        foreach (MoveNode node in newNode.VisitNodes(direction))
+                    foreach (MoveNode child in subRoot.Children)
+                        foreach (MoveNode node in child.VisitNodes(direction))
                             yield return node;
                     yield break;
                 }
@@ -82,19 +82,19 @@ namespace WhaleLibrary.Model {
         /// <param name="toNode">終点。</param>
         /// <returns>取得したリスト。<see cref="fromNode"/>と<see cref="toNode"/>が等しい場合は<see cref="fromNode"/>のみ。使用できないノードが含まれている場合は<see langword="null"/>。</returns>
         public static List<MoveNode>? GetNodeList(this MoveNode fromNode, MoveNode toNode) {
-            List<MoveNode> buf = new List<MoveNode>();
+            List<MoveNode> nodeList = new List<MoveNode>();
             // The walk goes up from toNode; reaching the root (Move null) or null before fromNode
             // means toNode is not below fromNode, and null is returned.
             for (MoveNode? moveNode = toNode; moveNode != fromNode; moveNode = moveNode.Parent) {
                 if (moveNode?.Move == null)
                     return null;
-                buf.Add(moveNode);
+                nodeList.Add(moveNode);
             }
-            buf.Add(fromNode);
+            nodeList.Add(fromNode);
             // Nodes were collected from the end toward the start, so the list is reversed to run
             // from fromNode to toNode.
-            buf.Reverse();
-            return buf;
+            nodeList.Reverse();
+            return nodeList;
         }
     }
 }
