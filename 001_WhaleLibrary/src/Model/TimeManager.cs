@@ -227,9 +227,7 @@ namespace WhaleLibrary.Model
 		/// </summary>
 		public static TimeSpan NormalizeThinkTime(TimeSpan thinkTime)
 		{
-			thinkTime = TimeSpan.FromSeconds((int)Math.Floor(thinkTime.TotalSeconds));
-
-			return thinkTime;
+			return TimeSpan.FromSeconds((int)Math.Floor(thinkTime.TotalSeconds));
 		}
 
 		private void OnIntervalTimeCallback(object? state)
