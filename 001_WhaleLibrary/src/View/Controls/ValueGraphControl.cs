@@ -85,8 +85,8 @@ namespace WhaleLibrary.View.Controls
 				float bw = r.Width / 2.0F; // 片方の幅
 				// Clamping keeps the boundary inside the bar. With the 399-pixel-wide panel, bw is
 				// 199.5, so a value of 1000 puts the split 99.75 px right of centre.
-				int value2 = MathUtil.Between(-2_000, 2_000, this.value);
-				float diff = (bw * value2 / 2_000.0F);
+				int clampedValue = MathUtil.Between(-2_000, 2_000, this.value);
+				float diff = (bw * clampedValue / 2_000.0F);
 
 				var r1 = RectangleF.FromLTRB(r.Left, r.Top, cx + diff, r.Bottom);
 				g.FillRectangle(Brushes.Black, r1);
