@@ -59,8 +59,8 @@ namespace WhaleLibrary.View
 		/// </summary>
 		private string PVListToComment(PVInfo pv)
 		{
-			var rasen = string.Join("", pv.MoveList.Select(c => c.ToString()));
-			return string.Format("* {0} {1}", pv.Value, rasen);
+			var moveText = string.Join("", pv.MoveList.Select(c => c.ToString()));
+			return string.Format("* {0} {1}", pv.Value, moveText);
 		}
 
 		protected override void Dispose(bool disposing)
