@@ -41,8 +41,8 @@ namespace WhaleLibrary.View
 			this.tree = TheWhale.NodeTree!;
 			if (this.tree != null) this.tree.NodeListChanged += this.kifuList_KifuListUpdated;
 			this.kifuListView.RetrieveVirtualItem += this.KifuListView_RetrieveVirtualItem;
-			this.kifuListView.SelectedIndexChanged += this.kifuListBox_SelectedIndexChanged;
-			this.kifuListView.MouseDown += this.kifuListBox_MouseDown;
+			this.kifuListView.SelectedIndexChanged += this.kifuListView_SelectedIndexChanged;
+			this.kifuListView.MouseDown += this.kifuListView_MouseDown;
 
 			// 途中分岐選択用のメニュー
 			this.moveSelectMenu = new ContextMenuStrip()
@@ -70,7 +70,7 @@ namespace WhaleLibrary.View
 			}
 			base.OnHandleDestroyed(e);
 		}
-		private void kifuListBox_SelectedIndexChanged(object? sender, EventArgs e)
+		private void kifuListView_SelectedIndexChanged(object? sender, EventArgs e)
 		{
 			// Lock is null on re-entry; SelectItem below changes SelectedIndices, which raises
 			// this event again, and returning here stops that loop.
@@ -177,7 +177,7 @@ namespace WhaleLibrary.View
 			this.kifuListView.FocusedItem = this.kifuListView.Items[selected];
 			this.kifuListView.EnsureVisible(selected);
 		}
-		private void kifuListBox_MouseDown(object? sender, MouseEventArgs e)
+		private void kifuListView_MouseDown(object? sender, MouseEventArgs e)
 		{
 			if (e.Button == MouseButtons.Right)
 			{
