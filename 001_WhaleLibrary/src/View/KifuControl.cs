@@ -191,11 +191,11 @@ namespace WhaleLibrary.View
 				// OrderByDescending is stable, so the main line comes first and other branches
 				// keep their order; the captured Index is the original child position, so a click
 				// picks the right child whatever the display order.
-				parent.Children.SelectWithIndex((node, i) => new { Node = node, Index = i }).OrderByDescending(m => m.Node.IsMain).ForEach(_ =>
+				parent.Children.SelectWithIndex((node, i) => new { Node = node, Index = i }).OrderByDescending(m => m.Node.IsMain).ForEach(child =>
 				{
-					var menu = _.Node.Move.ToString() + (_.Node.IsMain ? "　[本譜]" : "");
-					var item = new ToolStripMenuItem(menu, null, (_1, _2) => this.MoveSelectMenu_OnClick(parent, _.Index));
-					if (_.Index == parent.SelectedChildIndex) item.Font = new Font(item.Font, FontStyle.Bold);
+					var text = child.Node.Move.ToString() + (child.Node.IsMain ? "　[本譜]" : "");
+					var item = new ToolStripMenuItem(text, null, (_, _) => this.MoveSelectMenu_OnClick(parent, child.Index));
+					if (child.Index == parent.SelectedChildIndex) item.Font = new Font(item.Font, FontStyle.Bold);
 					this.moveSelectMenu!.Items.Add(item);
 				});
 			}
