@@ -132,7 +132,7 @@ namespace WhaleLibrary.View
 		}
 		private ListViewItem CreateItem(MoveNode node)
 		{
-			var item = new ListViewItem(new string[]
+			return new ListViewItem(new string[]
 			{
 				(node.Parent?.Children?.Count ?? 0) > 1 ? "+" : "",
 				node.MoveCount.ToString(CultureInfo.InvariantCulture),
@@ -142,8 +142,6 @@ namespace WhaleLibrary.View
 			{
 				Tag = node
 			}.Apply(m => this.SetListItemColor(m, node));
-
-			return item;
 		}
 		private void SetListItemColor(ListViewItem item, MoveNode node)
 		{
