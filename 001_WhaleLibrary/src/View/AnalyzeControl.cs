@@ -142,23 +142,23 @@ namespace WhaleLibrary.View
         public void ReportListUpdated(List<PVInfo> infoList)
         {
             // Copy the list so the caller can keep changing its own list after this call returns.
-            List<PVInfo> pendingInfoList  = new List<PVInfo> (infoList);
+            List<PVInfo> infoListCopy  = new List<PVInfo> (infoList);
             // Only the newest list is kept. If several updates arrive before the UI thread runs,
             // they collapse into one refresh using the latest list.
-            Interlocked.Exchange(ref this.pendingInfoList, pendingInfoList);
+            Interlocked.Exchange(ref this.pendingInfoList, infoListCopy);
 
             Ragnarok.Forms.FormsUtil.UIDispatch(this, () =>
             {
                 // Take the list and clear the slot. The first dispatched callback shows the newest
                 // list; later callbacks find null and return without redrawing.
-                List<PVInfo>? pendingInfoList = Interlocked.Exchange(ref this.pendingInfoList, null);
-                if (pendingInfoList == null) return;
+                List<PVInfo>? latestInfoList = Interlocked.Exchange(ref this.pendingInfoList, null);
+                if (latestInfoList == null) return;
 
                 // Entries that are null or have no EngineName are never shown and never drive the
                 // score display.
-                var infoList = pendingInfoList.Where(e => e != null).Where(e => e.EngineName != null).ToArray();
+                var shownInfos = latestInfoList.Where(e => e != null).Where(e => e.EngineName != null).ToArray();
 
-                AnalyzeItem[] source = infoList
+                AnalyzeItem[] source = shownInfos
                     .Select(e => new AnalyzeItem(e))
                     .ToArray();
 
@@ -185,7 +185,7 @@ namespace WhaleLibrary.View
 
                 // The first remaining line drives the label, the bar and the strength text. When
                 // the list is empty, null is passed.
-                this.UpdateValue (infoList.FirstOrDefault());
+                this.UpdateValue (shownInfos.FirstOrDefault());
             });
         }
 
