@@ -39,7 +39,7 @@ public class InfoBase
 			try
 			{
 				var info = JsonUtil.Deserialize<T>(System.IO.File.ReadAllText(path));
-				((InfoBase)info).DirectoryPath = dir;
+				info.DirectoryPath = dir;
 				list.Add(info);
 			}
 			catch (Exception ex)
