@@ -69,12 +69,12 @@ namespace WhaleLibrary.View
 
                 if (tree.CanMakeMoveByGui)
                 {
-                    var ii = this.kifuListView.SelectedIndices;
-                    if (ii.Count > 0)
+                    var indices = this.kifuListView.SelectedIndices;
+                    if (indices.Count > 0)
                     {
                         // Clamped so a selection past the last node (for example a stale row) maps
                         // onto the final node.
-                        int index = Math.Min(tree.NodeListCount - 1, ii[0]);
+                        int index = Math.Min(tree.NodeListCount - 1, indices[0]);
                         tree.SetNodeListIndex(index, false);
                     }
                 }
@@ -225,14 +225,14 @@ namespace WhaleLibrary.View
                 // for NextNodeIndex.
                 parent.NextNodes.SelectWithIndex((c, i) => new { Node = c, Index = i })
                     .OrderByDescending(c => c.Node.IsMain)
-                    .ForEach(_ =>
+                    .ForEach(child =>
                     {
-                        var text = _.Node.Move.ToString();
-                        if (_.Node.IsMain)
+                        var text = child.Node.Move.ToString();
+                        if (child.Node.IsMain)
                             text += "　[本譜]";
-                        var item = new ToolStripMenuItem(text, null, (_1, _2) => MoveSelectMenu_OnClick(parent, _.Index));
+                        var item = new ToolStripMenuItem(text, null, (_, _) => MoveSelectMenu_OnClick(parent, child.Index));
                         // The branch currently followed is shown in bold.
-                        if (_.Index == parent.NextNodeIndex)
+                        if (child.Index == parent.NextNodeIndex)
                             item.Font = new Font(item.Font, FontStyle.Bold);
                         moveSelectMenu.Items.Add(item);
                     });
