@@ -41,8 +41,8 @@ namespace WhaleLibrary.View
 			this.tree = TheWhale.NodeTree!;
 			if (this.tree != null) this.tree.NodeListChanged += this.kifuList_KifuListUpdated;
 			this.kifuListView.RetrieveVirtualItem += this.KifuListView_RetrieveVirtualItem;
-			this.kifuListView.SelectedIndexChanged += this.kifuListBox_SelectedIndexChanged;
-			this.kifuListView.MouseDown += this.kifuListBox_MouseDown;
+			this.kifuListView.SelectedIndexChanged += this.kifuListView_SelectedIndexChanged;
+			this.kifuListView.MouseDown += this.kifuListView_MouseDown;
 
 			// 途中分岐選択用のメニュー
 			this.moveSelectMenu = new ContextMenuStrip()
@@ -70,7 +70,7 @@ namespace WhaleLibrary.View
 			}
 			base.OnHandleDestroyed(e);
 		}
-		private void kifuListBox_SelectedIndexChanged(object? sender, EventArgs e)
+		private void kifuListView_SelectedIndexChanged(object? sender, EventArgs e)
 		{
 			// Lock is null on re-entry; SelectItem below changes SelectedIndices, which raises
 			// this event again, and returning here stops that loop.
@@ -132,7 +132,7 @@ namespace WhaleLibrary.View
 		}
 		private ListViewItem CreateItem(MoveNode node)
 		{
-			var item = new ListViewItem(new string[]
+			return new ListViewItem(new string[]
 			{
 				(node.Parent?.Children?.Count ?? 0) > 1 ? "+" : "",
 				node.MoveCount.ToString(CultureInfo.InvariantCulture),
@@ -142,8 +142,6 @@ namespace WhaleLibrary.View
 			{
 				Tag = node
 			}.Apply(m => this.SetListItemColor(m, node));
-
-			return item;
 		}
 		private void SetListItemColor(ListViewItem item, MoveNode node)
 		{
@@ -177,7 +175,7 @@ namespace WhaleLibrary.View
 			this.kifuListView.FocusedItem = this.kifuListView.Items[selected];
 			this.kifuListView.EnsureVisible(selected);
 		}
-		private void kifuListBox_MouseDown(object? sender, MouseEventArgs e)
+		private void kifuListView_MouseDown(object? sender, MouseEventArgs e)
 		{
 			if (e.Button == MouseButtons.Right)
 			{
@@ -191,11 +189,11 @@ namespace WhaleLibrary.View
 				// OrderByDescending is stable, so the main line comes first and other branches
 				// keep their order; the captured Index is the original child position, so a click
 				// picks the right child whatever the display order.
-				parent.Children.SelectWithIndex((node, i) => new { Node = node, Index = i }).OrderByDescending(m => m.Node.IsMain).ForEach(_ =>
+				parent.Children.SelectWithIndex((node, i) => new { Node = node, Index = i }).OrderByDescending(m => m.Node.IsMain).ForEach(child =>
 				{
-					var menu = _.Node.Move.ToString() + (_.Node.IsMain ? "　[本譜]" : "");
-					var item = new ToolStripMenuItem(menu, null, (_1, _2) => this.MoveSelectMenu_OnClick(parent, _.Index));
-					if (_.Index == parent.SelectedChildIndex) item.Font = new Font(item.Font, FontStyle.Bold);
+					var text = child.Node.Move.ToString() + (child.Node.IsMain ? "　[本譜]" : "");
+					var item = new ToolStripMenuItem(text, null, (_, _) => this.MoveSelectMenu_OnClick(parent, child.Index));
+					if (child.Index == parent.SelectedChildIndex) item.Font = new Font(item.Font, FontStyle.Bold);
 					this.moveSelectMenu!.Items.Add(item);
 				});
 			}
