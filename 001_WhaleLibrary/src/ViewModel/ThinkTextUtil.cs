@@ -82,9 +82,9 @@ namespace WhaleLibrary.ViewModel
 		public static string TimeToText(TimeSpan time)
 		{
 			// The first field is total minutes, not hours, so 1h05m30s shows as 65:30.
-			int h = (int)Math.Floor(time.TotalMinutes);
-			int m = time.Seconds;
-			return $"{h:D2}:{m:D2}";
+			int minutes = (int)Math.Floor(time.TotalMinutes);
+			int seconds = time.Seconds;
+			return $"{minutes:D2}:{seconds:D2}";
 		}
 
 		public static string DepthToText(string depth, string selDepth)
