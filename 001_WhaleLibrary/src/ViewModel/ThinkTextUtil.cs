@@ -103,12 +103,12 @@ namespace WhaleLibrary.ViewModel
 			if (nodes < 10000) { return $"{nodes}"; }
 			if (nodes < 100000000) {
 				// Example: 123456 nodes gives 12.3万, and 250000000 gives 2.5億.
-				double oku = ((double)nodes / 10000);
-				return $"{oku:F1}万";
+				double man = ((double)nodes / 10000);
+				return $"{man:F1}万";
 			}
 			else {
-				double cho = ((double)nodes / 10000 / 10000);
-				return $"{cho:F1}億";
+				double oku = ((double)nodes / 10000 / 10000);
+				return $"{oku:F1}億";
 			}
 		}
 
