@@ -569,10 +569,10 @@ public sealed class EffectManager :
 
 		// Names already shown are keyed by colour plus castle name, so each side sees a castle at
 		// most once until Clear.
-		var list =
+		var unshownCastles =
 			CastleInfo.Detect(this.Container!.Board!, move.Colour, move.DstSquare)
 				.Where(e => !this.castleEffectedBag.Contains(move.Colour + e.Name));
-		var castle = list.FirstOrDefault();
+		var castle = unshownCastles.FirstOrDefault();
 
 		if (castle is not null)
 		{
