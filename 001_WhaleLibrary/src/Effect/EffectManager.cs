@@ -352,12 +352,12 @@ public sealed class EffectManager :
 				.Select(e => new
 				{
 					e,
-					move2 = Board.IsPromoteForce(e.move)
+					finalMove = Board.IsPromoteForce(e.move)
 						? e.move.Apply(f => f.IsPromote = true)
 						: e.move,
 				})
-				.Where(e => board.CanMove(e.move2))
-				.Select(e => e.move2.DstSquare)
+				.Where(e => board.CanMove(e.finalMove))
+				.Select(e => e.finalMove.DstSquare)
 				.Concat(new Square[] { square });
 
 		var param = new SquareEffectParam(this.Container, squares);
