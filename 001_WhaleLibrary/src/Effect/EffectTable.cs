@@ -37,12 +37,12 @@ public static class EffectTable
 	/// </summary>
 	public static void PreLoadEffects()
 	{
-		var list = new[]
+		var allEffects = new[]
 		{
 			PrevMovedSquare, MovableSquare, Teban, PieceTook, PieceDrop, Promote, PieceMove,
 			Resign, Win, Draw, Castle,
 		};
-		foreach (var info in list)
+		foreach (var info in allEffects)
 			EffectManager.PreLoadEffect(info.Path, info.ParamType);
 	}
 }
