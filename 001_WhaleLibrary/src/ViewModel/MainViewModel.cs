@@ -208,10 +208,10 @@ namespace WhaleLibrary.ViewModel
 				return new NotifyCollection<ImageData>();
 			}
 			var defaultData = new ImageData(DefaultImageTitle, defaultImage, false);
-			var list = LoadImageList(typeDir);
+			var loadedImages = LoadImageList(typeDir);
 			var col = new NotifyCollection<ImageData>();
 			col.Add(defaultData);
-			list.ForEach(e => col.Add(e));
+			loadedImages.ForEach(e => col.Add(e));
 			return col;
 		}
 		private static List<ImageData> LoadImageList(string typeDir)
