@@ -105,9 +105,9 @@ namespace WhaleLibrary.ViewModel
 
 		private static System.Drawing.Color GetArrowColor(MoveArrowType type, Move move, int priority)
 		{
-			var c = GetBaseArrowColor(type, move, priority);
+			var baseColor = GetBaseArrowColor(type, move, priority);
 			// The base colour comes from the type and rank, and the alpha fades with rank.
-			return System.Drawing.Color.FromArgb(GetArrowAlpha(priority), c);
+			return System.Drawing.Color.FromArgb(GetArrowAlpha(priority), baseColor);
 		}
 
 		private static System.Drawing.Color GetBaseArrowColor(MoveArrowType type, Move move, int priority)
