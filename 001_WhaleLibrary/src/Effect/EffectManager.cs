@@ -352,12 +352,12 @@ public sealed class EffectManager :
 				.Select(e => new
 				{
 					e,
-					move2 = Board.IsPromoteForce(e.move)
+					finalMove = Board.IsPromoteForce(e.move)
 						? e.move.Apply(f => f.IsPromote = true)
 						: e.move,
 				})
-				.Where(e => board.CanMove(e.move2))
-				.Select(e => e.move2.DstSquare)
+				.Where(e => board.CanMove(e.finalMove))
+				.Select(e => e.finalMove.DstSquare)
 				.Concat(new Square[] { square });
 
 		var param = new SquareEffectParam(this.Container, squares);
@@ -569,10 +569,10 @@ public sealed class EffectManager :
 
 		// Names already shown are keyed by colour plus castle name, so each side sees a castle at
 		// most once until Clear.
-		var list =
+		var unshownCastles =
 			CastleInfo.Detect(this.Container!.Board!, move.Colour, move.DstSquare)
 				.Where(e => !this.castleEffectedBag.Contains(move.Colour + e.Name));
-		var castle = list.FirstOrDefault();
+		var castle = unshownCastles.FirstOrDefault();
 
 		if (castle is not null)
 		{

@@ -82,9 +82,9 @@ namespace WhaleLibrary.ViewModel
 		public static string TimeToText(TimeSpan time)
 		{
 			// The first field is total minutes, not hours, so 1h05m30s shows as 65:30.
-			int h = (int)Math.Floor(time.TotalMinutes);
-			int m = time.Seconds;
-			return $"{h:D2}:{m:D2}";
+			int minutes = (int)Math.Floor(time.TotalMinutes);
+			int seconds = time.Seconds;
+			return $"{minutes:D2}:{seconds:D2}";
 		}
 
 		public static string DepthToText(string depth, string selDepth)
@@ -103,12 +103,12 @@ namespace WhaleLibrary.ViewModel
 			if (nodes < 10000) { return $"{nodes}"; }
 			if (nodes < 100000000) {
 				// Example: 123456 nodes gives 12.3万, and 250000000 gives 2.5億.
-				double oku = ((double)nodes / 10000);
-				return $"{oku:F1}万";
+				double man = ((double)nodes / 10000);
+				return $"{man:F1}万";
 			}
 			else {
-				double cho = ((double)nodes / 10000 / 10000);
-				return $"{cho:F1}億";
+				double oku = ((double)nodes / 10000 / 10000);
+				return $"{oku:F1}億";
 			}
 		}
 
