@@ -125,9 +125,9 @@ namespace Ragnarok
         /// </summary>
         public static void Assign<T>(this ICollection<T> collection, IEnumerable<T> items)
         {
-            var array = items.ToArray();
+            var newItems = items.ToArray();
             collection.Clear();
-            foreach (var item in array)
+            foreach (var item in newItems)
             {
                 collection.Add(item);
             }
