@@ -16,7 +16,7 @@ namespace CsaServer
                 return 1;
             }
             var numbers = args.Select(a => int.Parse(a, CultureInfo.InvariantCulture)).ToArray();
-            int Arg(int index, int value) => index < numbers.Length ? numbers[index] : value;
+            int Arg(int index, int defaultValue) => index < numbers.Length ? numbers[index] : defaultValue;
             using var server = new GameServer(numbers[0], Arg(1, 600), Arg(2, 10), Arg(3, 256));
             Console.WriteLine($"127.0.0.1:{server.Port} で待ち受けています。");
             Thread.Sleep(Timeout.Infinite);
