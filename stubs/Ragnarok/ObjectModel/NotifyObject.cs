@@ -253,14 +253,14 @@ namespace Ragnarok.ObjectModel
             var e = new PropertyChangedEventArgs(propertyName);
             PropertyChanged?.Invoke(this, e);
 
-            PropertyChangedEventHandler[] list;
+            PropertyChangedEventHandler[] propertyHandlers;
             lock (this.handlers)
             {
-                list = this.handlers.TryGetValue(propertyName, out var l)
-                    ? l.ToArray()
+                propertyHandlers = this.handlers.TryGetValue(propertyName, out var registered)
+                    ? registered.ToArray()
                     : Array.Empty<PropertyChangedEventHandler>();
             }
-            foreach (var handler in list)
+            foreach (var handler in propertyHandlers)
             {
                 handler(this, e);
             }
