@@ -53,7 +53,7 @@ namespace WhaleWatcher.AppModes
         private UsiTimeData wtimeData;
         private readonly bool isPlayerTimeoutAsLose;
         private readonly bool isComputerTimeoutAsLose;
-        private readonly bool isShowGameOverMesssage;
+        private readonly bool isShowGameOverMessage;
         private readonly ThreadingTimer moveTimer;
         private bool inTheGame;
         #endregion
@@ -80,7 +80,7 @@ namespace WhaleWatcher.AppModes
             this.wtimeData = (tempWTimeData ?? tempBTimeData).Clone();
             this.isPlayerTimeoutAsLose = settings.GM_IsPlayerTimeoutAsLose;
             this.isComputerTimeoutAsLose = settings.GM_IsComputerTimeoutAsLose;
-            this.isShowGameOverMesssage = settings.GM_IsShowGameOverMessage;
+            this.isShowGameOverMessage = settings.GM_IsShowGameOverMessage;
 
             // A side can run out of time without losing only when timeout-as-loss is off for its
             // kind, player or computer.
@@ -511,7 +511,7 @@ namespace WhaleWatcher.AppModes
             TheWhale.NodeTree.DoMove(move, nodeData);
 
             string msg = string.Empty;
-            if (isShowGameOverMesssage)
+            if (isShowGameOverMessage)
             {
                 msg = ModeUtil.CreateDialogMessage(bengine.Name, wengine.Name,
                     turn, result, reason);
