@@ -137,14 +137,14 @@ namespace WhaleWatcher.AppModes
         {
             var nodeTree = TheWhale.NodeTree;
             var currBoard = nodeTree.Board;
-            int num = 0;
+            int matchCount = 0;
 
             for (int index = nodeTree.NodeListCount - 3; index >= 0; index -= 2)
             {
                 if (Board.BoardEquals(currBoard, nodeTree.GetNode(index).Board, true))
-                    ++num;
+                    ++matchCount;
             }
-            return num >= 3;
+            return matchCount >= 3;
         }
         /// <summary>
         /// Like the repetition test, but the backward scan stops at the first position that was not
@@ -154,7 +154,7 @@ namespace WhaleWatcher.AppModes
         {
             var nodeTree = TheWhale.NodeTree;
             var currBoard = nodeTree.Board;
-            int num = 0;
+            int matchCount = 0;
 
             for (int index = nodeTree.NodeListCount - 3; index >= 0; index -= 2)
             {
@@ -163,9 +163,9 @@ namespace WhaleWatcher.AppModes
                 if (!nodeTree.GetNode(index).Board.IsChecked())
                     break;
                 if (Board.BoardEquals(currBoard, nodeTree.GetNode(index).Board, true))
-                    ++num;
+                    ++matchCount;
             }
-            return num >= 3;
+            return matchCount >= 3;
         }
         #endregion
 
