@@ -349,15 +349,15 @@ namespace WhaleWatcher.AppModes
         }
         private void StartThink(UsiEngine engine, Move ponder)
         {
-            var btimedata = TheWhale.TimeManager.BlackTimeData;
-            var wtimedata = TheWhale.TimeManager.WhiteTimeData;
+            var blackTimeData = TheWhale.TimeManager.BlackTimeData;
+            var whiteTimeData = TheWhale.TimeManager.WhiteTimeData;
             var startThinkData = new UsiStartThinkData
             {
                 Board = CurrBoard.Clone(false),
-                BlackTotalTime = btimedata.GetAllotedRemainingTime(),
-                WhiteTotalTime = wtimedata.GetAllotedRemainingTime(),
+                BlackTotalTime = blackTimeData.GetAllotedRemainingTime(),
+                WhiteTotalTime = whiteTimeData.GetAllotedRemainingTime(),
                 Byoyomi = engine.MyTurn == Colour.Black ?
-                    btimedata.GetByoyomiTime(true) : wtimedata.GetByoyomiTime(true),
+                    blackTimeData.GetByoyomiTime(true) : whiteTimeData.GetByoyomiTime(true),
                 HasTimeout = engine.IsPlayer ?
                     isPlayerTimeoutAsLose : isComputerTimeoutAsLose,
             };
