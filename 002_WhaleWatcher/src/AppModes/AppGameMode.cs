@@ -562,10 +562,10 @@ namespace WhaleWatcher.AppModes
             if (IsModeStarted)
             {
                 var tree = TheWhale.NodeTree;
-                var currNode = tree.CurrNode.Parent;
-                if (currNode != null)
+                var parentNode = tree.CurrNode.Parent;
+                if (parentNode != null)
                 {
-                    tree.RemoveNode(currNode);
+                    tree.RemoveNode(parentNode);
                     StartGame();
                 }
             }
