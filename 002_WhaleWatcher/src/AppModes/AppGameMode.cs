@@ -89,7 +89,7 @@ namespace WhaleWatcher.AppModes
             wtimeData.IsTimeoutable = (!this.isPlayerTimeoutAsLose && this.wengine.IsPlayer) ||
                 (!this.isComputerTimeoutAsLose && this.wengine.IsComputer);
 
-            // A one-shot timer drives the next engine move off the calling thread; MakePly1 arms
+            // A one-shot timer drives the next engine move off the calling thread; MakePly arms
             // it.
             moveTimer = new ThreadingTimer(_ =>
             {
@@ -416,12 +416,12 @@ namespace WhaleWatcher.AppModes
                 }
                 if (engine.UsePonder && result.Ponder != null)
                     StartThink(engine, result.Ponder);
-                // For a computer, MakePly1 records the move and moves the game on. For a player,
+                // For a computer, MakePly records the move and moves the game on. For a player,
                 // the move is already in the tree, so only its think time is written before going
                 // on.
                 if (engine.IsComputer)
                 {
-                    MakePly1(result.Move!, CurrEngine);
+                    MakePly(result.Move!, CurrEngine);
                     return;
                 }
 
@@ -436,7 +436,7 @@ namespace WhaleWatcher.AppModes
                 OnGameError(ex, "思考結果が正しくありません ((+_+))");
             }
         }
-        private void MakePly1(Move move, UsiEngine nextEngine)
+        private void MakePly(Move move, UsiEngine nextEngine)
         {
             var nextNodeData = new MoveNodeData(LastThinkTime);
             if (!TheWhale.NodeTree.DoMove(move, nextNodeData))
