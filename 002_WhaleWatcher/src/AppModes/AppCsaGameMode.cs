@@ -210,10 +210,10 @@ TheWhale.EffectManager.InTheBackgroundEffectEnabledMode = true;
 TheWhale.EffectManager.InTheCastleEffectEnabledMode = false;
 TheApp.TabControl.SelectTab("gamePage");
 // Only the engine's side gets its engine type on the clock; the opponent is timed as a human.
-var blackMaxDepth = this.EngineTurn == Colour.Black ? this.Engine.EngineType : UsiEngineType.Human;
-TheWhale.TimeManager.InitThinkTime(Colour.Black, this.GameData.AllotedTime, this.GameData.ByoyomiTime, null, NetworkDelaySeconds, blackMaxDepth);
-var whiteMaxDepth = this.EngineTurn == Colour.White ? this.Engine.EngineType : UsiEngineType.Human;
-TheWhale.TimeManager.InitThinkTime(Colour.White, this.GameData.AllotedTime, this.GameData.ByoyomiTime, null, NetworkDelaySeconds, whiteMaxDepth);
+var blackEngineType = this.EngineTurn == Colour.Black ? this.Engine.EngineType : UsiEngineType.Human;
+TheWhale.TimeManager.InitThinkTime(Colour.Black, this.GameData.AllotedTime, this.GameData.ByoyomiTime, null, NetworkDelaySeconds, blackEngineType);
+var whiteEngineType = this.EngineTurn == Colour.White ? this.Engine.EngineType : UsiEngineType.Human;
+TheWhale.TimeManager.InitThinkTime(Colour.White, this.GameData.AllotedTime, this.GameData.ByoyomiTime, null, NetworkDelaySeconds, whiteEngineType);
 // Zero seconds for the previous move, since no move has been played yet.
 this.NextTurn(0);
 }
