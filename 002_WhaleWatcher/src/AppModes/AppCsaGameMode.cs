@@ -342,24 +342,24 @@ if (!this.IsModeStarted) { return; }
 if (string.IsNullOrEmpty(e.Command)) { return; }
 try
 {
-var mtd = ParseMove(e.Command);
-if (mtd != null)
+var parsedMove = ParseMove(e.Command);
+if (parsedMove != null)
 {
 var tree = TheWhale.NodeTree;
-var nodeData = new MoveNodeData(TimeSpan.FromSeconds(mtd.Item2));
+var nodeData = new MoveNodeData(TimeSpan.FromSeconds(parsedMove.Item2));
 // The server echoes both players' moves. The engine's own move is already in the tree when the
 // engine is a player, so only its time is written; all other moves are applied.
-if (this.EngineTurn != mtd.Item3 || !this.Engine!.IsPlayer)
+if (this.EngineTurn != parsedMove.Item3 || !this.Engine!.IsPlayer)
 {
-var nextMove = CsaExtension.CsaToMove(this.CurrBoard, mtd.Item1);
+var nextMove = CsaExtension.CsaToMove(this.CurrBoard, parsedMove.Item1);
 if (nextMove == null || !nextMove.Validate())
 {
-ModeUtil.OnError($"{mtd.Item1}: CSAサーバーから不正な指し手が送られました ((+_+))");
+ModeUtil.OnError($"{parsedMove.Item1}: CSAサーバーから不正な指し手が送られました ((+_+))");
 return;
 }
 if (!tree.DoMove(nextMove, nodeData))
 {
-ModeUtil.OnError($"{mtd.Item1}: CSAサーバーから不正な指し手が送られました ((+_+))");
+ModeUtil.OnError($"{parsedMove.Item1}: CSAサーバーから不正な指し手が送られました ((+_+))");
 return;
 }
 }
@@ -368,7 +368,7 @@ else
 tree.OverwriteData(tree.CurrNode, nodeData);
 }
 // The server's time for this move goes to the clock, which then moves to the next turn.
-this.NextTurn(mtd.Item2);
+this.NextTurn(parsedMove.Item2);
 return;
 }
 if (e.Command[0] == '#')
