@@ -134,7 +134,7 @@ protected override void OnModeStarted()
 base.OnModeStarted();
 ModeUtil.DisableMakeMove();
 this.OpenWaitDialog();
-EventHandler<UsiEngineStateEventArgs> CheckError = (_, e) =>
+EventHandler<UsiEngineStateEventArgs> onEnginePrepared = (_, e) =>
 {
 if (e.Exception != null)
 {
@@ -145,7 +145,7 @@ this.Connect();
 };
 // Connects to the server only after the engine has been prepared; if preparation fails, no
 // connection is made.
-this.Engine!.PrepareGame(CheckError);
+this.Engine!.PrepareGame(onEnginePrepared);
 }
 protected override void OnModeStopped()
 {
