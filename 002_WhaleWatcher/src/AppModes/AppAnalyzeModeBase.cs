@@ -251,7 +251,7 @@ namespace WhaleWatcher.AppModes
 		/// </summary>
 		private static bool IsAllDepthSame(List<UsiPriorityReport> reportList)
 		{
-			var depthes = reportList
+			var depths = reportList
 				.Select(e => e?.Report?.Depth)
 				.Select(e => int.TryParse(e, out int t) ? t : -1)	// parse
 				.Where(e => e >= 0)							// filter
@@ -259,7 +259,7 @@ namespace WhaleWatcher.AppModes
 
 			// Reports without a numeric depth are skipped; if none has one, the count is zero and
 			// the result is false.
-			return depthes.Distinct().Count() == 1;
+			return depths.Distinct().Count() == 1;
 		}
 
 		private void LimitThink(int engineIndex, UsiThinkReport report)
