@@ -298,12 +298,12 @@ namespace WhaleWatcher.AppModes
 			{
 				// The score is cloned before flipping, so the stored PV score keeps its original
 				// side.
-				var score2 = score.Clone();
+				var viewScore = score.Clone();
 				// The bar is shown from the viewer's side, so a score for the other side is
 				// negated.
-				if (score2.Turn != mvm.ViewSide) score2.Neg();
+				if (viewScore.Turn != mvm.ViewSide) viewScore.Neg();
 
-				mvm.EvaluationScore1 = score2;
+				mvm.EvaluationScore1 = viewScore;
 			}
 
 			if (TheWhale.NodeTree.CurrNode == AnalyzeNode)
