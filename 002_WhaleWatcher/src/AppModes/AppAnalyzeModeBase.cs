@@ -308,11 +308,11 @@ namespace WhaleWatcher.AppModes
 
 			if (TheWhale.NodeTree.CurrNode == AnalyzeNode)
 			{
-				var move = AnalyzeNode.PVInfoList
+				var moves = AnalyzeNode.PVInfoList
 					?.Select(e => e?.MoveList?.FirstOrDefault())
 					.Where(e => e != null);
 				TheWhale.MoveArrowViewModel.SetMoveArrow(
-					MoveArrowType.Square1, move, AnalyzeNode);
+					MoveArrowType.Square1, moves, AnalyzeNode);
 			}
 
 			TheWhale.NodeTree.FireInfoUpdated();
