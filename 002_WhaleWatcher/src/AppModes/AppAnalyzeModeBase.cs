@@ -519,10 +519,10 @@ namespace WhaleWatcher.AppModes
 					stopList[index] = true;
 					// The board is copied now, for a restart after the mode has let go of
 					// AnalyzeNode; otherwise the restart takes the node requested last.
-					Board b = AnalyzeNode?.Board.Clone(false);
+					Board board = AnalyzeNode?.Board.Clone(false);
 					EngineList[index].StopThink((_, __) =>
 					{
-						OnEngineStopped(index, restart, b);
+						OnEngineStopped(index, restart, board);
 					});
 				}
 			});
