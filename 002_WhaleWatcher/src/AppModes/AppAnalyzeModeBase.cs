@@ -99,7 +99,7 @@ namespace WhaleWatcher.AppModes
 						// The index is captured so reports are placed by the engine's position in
 						// EngineList.
 						i = engineList.Count;
-						engine.ThinkReportChanged += (_, __) => engine_ThinkReportChanged(i, __);
+						engine.ThinkReportChanged += (_, e) => engine_ThinkReportChanged(i, e);
 						engine.Disconnected += engine_Disconnected;
 
 						engineList.Add(engine);
