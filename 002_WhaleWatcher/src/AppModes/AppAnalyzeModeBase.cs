@@ -375,14 +375,11 @@ namespace WhaleWatcher.AppModes
 				int count = EngineList.Count;
 				foreach (var engine in EngineList)
 				{
-					// Keeps this iteration's engine for the error message raised from the
-					// callback.
-					var engine2 = engine;
 					engine.PrepareGame((_, e) =>
 					{
 						if (e.Exception is not null)
 						{
-							OnEngineFailed(engine2);
+							OnEngineFailed(engine);
 						}
 						else if (Interlocked.Decrement(ref count) == 0)
 						{
