@@ -191,7 +191,7 @@ namespace WhaleWatcher.AppModes
 
 			// In single mode the priority report carries no engine index; lines are told apart by
 			// their MultiPV rank instead.
-			int? ei = model.IsSingleMode ? null : (int?)engineIndex;
+			int? ei = model.IsSingleMode ? null : engineIndex;
 			UsiPriorityReport preport = new(report, ei);
 
 			if (model.IsSingleMode)
@@ -203,7 +203,7 @@ namespace WhaleWatcher.AppModes
 				var i = MathUtil.Between(0, capacity - 1, report.MultiPV - 1);
 				// Resize runs on every report, so after MultiPVCount changes the table follows the
 				// new capacity before the write below.
-				reportList.Resize(capacity, (UsiPriorityReport)null);
+				reportList.Resize(capacity, null);
 				reportList[i] = preport;
 			}
 			else
@@ -214,7 +214,7 @@ namespace WhaleWatcher.AppModes
 				if (engineIndex >= EngineList.Count)
 					return;
 
-				reportList.Resize(EngineList.Count, (UsiPriorityReport)null);
+				reportList.Resize(EngineList.Count, null);
 				reportList[engineIndex] = preport;
 			}
 
