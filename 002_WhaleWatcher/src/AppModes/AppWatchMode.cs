@@ -216,13 +216,13 @@ namespace WhaleWatcher.AppModes
           }
 
           tree.Header.Overwrite(kifu.Header);
-          var cNode = tree.MergeMainNodes(kifu);
-          if (cNode != null) {
+          var newTip = tree.MergeMainNodes(kifu);
+          if (newTip != null) {
             // cacheNode is null only until the first merge that returns a node. That pass sets the
             // clocks, jumps to the end, and checks whether the game is already over.
             if (cacheNode == null) {
-              SetTime(tree, cNode, offset);
-              tree.SetCurrNode(cNode);
+              SetTime(tree, newTip, offset);
+              tree.SetCurrNode(newTip);
               if (CheckWatchEnd()) {
                 FormsUtil.UIProcess(() => {
                   DialogUtil.Show("この対局はすでに終了しています。");
@@ -243,19 +243,19 @@ namespace WhaleWatcher.AppModes
               /* do nothing */
             }
             else {
-              var list = MoveNodeUtil.GetNodeList(cacheNode, cNode);
+              var list = MoveNodeUtil.GetNodeList(cacheNode, newTip);
               // The list starts at cacheNode itself, hence Skip(1) and the need for at least two
               // entries. New moves are animated only while the view sits on the previous tip or
               // inside the running animation; otherwise the view jumps straight to the new node.
               if (list?.Count >= 2
                 && (cacheNode == tree.CurrNode
-                  || AppWatchUtil.IncludeNode(tree.CurrNode, autoPlayingNode, cNode))) {
+                  || AppWatchUtil.IncludeNode(tree.CurrNode, autoPlayingNode, newTip))) {
                 var moves = list.Skip(1).Select(e => e.Move);
                 var autoPlay = CreateAutoPlay(moves, cacheNode);
                 TheWhale.AutoPlayManager.AddAutoPlay(autoPlay);
               }
               else {
-                tree.SetCurrNode(cNode);
+                tree.SetCurrNode(newTip);
               }
             }
 
@@ -273,7 +273,7 @@ namespace WhaleWatcher.AppModes
             // These are stored only after a merge that returns a node. A failed merge leaves the
             // old bytes, so the same data is tried again on the next poll.
             bytes = currBytes;
-            cacheNode = cNode;
+            cacheNode = newTip;
             lastMainNode = lastNode;
           }
 
