@@ -365,8 +365,6 @@ namespace WhaleWatcher.AppModes
     protected override void OnQueryCommand(CanExecuteRelayEventArgs e)
     {
       base.OnQueryCommand(e);
-      var mainModel = TheWhale.MainViewModel;
-      _ = mainModel.IsBusy;
     }
 
     #endregion
