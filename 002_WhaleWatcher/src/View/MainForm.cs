@@ -742,8 +742,8 @@ namespace WhaleWatcher.View
 			this.デザインファイルを読み込むOToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.デザインファイルを保存SToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.ヘルプHToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-			this.エラーログ表示EToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.ログ表示LToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.エラーログ表示EToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator4 = new System.Windows.Forms.ToolStripSeparator();
 			this.バージョン確認VToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.awsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -1303,27 +1303,27 @@ namespace WhaleWatcher.View
 			// ヘルプHToolStripMenuItem
 			// 
 			this.ヘルプHToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-			this.エラーログ表示EToolStripMenuItem,
 			this.ログ表示LToolStripMenuItem,
+			this.エラーログ表示EToolStripMenuItem,
 			this.toolStripSeparator4,
 			this.バージョン確認VToolStripMenuItem});
 			this.ヘルプHToolStripMenuItem.Name = "ヘルプHToolStripMenuItem";
 			this.ヘルプHToolStripMenuItem.Size = new System.Drawing.Size(94, 27);
 			this.ヘルプHToolStripMenuItem.Text = "ヘルプ(&H)";
 			// 
-			// エラーログ表示EToolStripMenuItem
-			// 
-			this.エラーログ表示EToolStripMenuItem.Name = "エラーログ表示EToolStripMenuItem";
-			this.エラーログ表示EToolStripMenuItem.Size = new System.Drawing.Size(223, 28);
-			this.エラーログ表示EToolStripMenuItem.Tag = "OpenLog";
-			this.エラーログ表示EToolStripMenuItem.Text = "ログ表示(&L)";
-			// 
 			// ログ表示LToolStripMenuItem
 			// 
 			this.ログ表示LToolStripMenuItem.Name = "ログ表示LToolStripMenuItem";
 			this.ログ表示LToolStripMenuItem.Size = new System.Drawing.Size(223, 28);
-			this.ログ表示LToolStripMenuItem.Tag = "OpenErrorLog";
-			this.ログ表示LToolStripMenuItem.Text = "エラーログ表示(&E)";
+			this.ログ表示LToolStripMenuItem.Tag = "OpenLog";
+			this.ログ表示LToolStripMenuItem.Text = "ログ表示(&L)";
+			// 
+			// エラーログ表示EToolStripMenuItem
+			// 
+			this.エラーログ表示EToolStripMenuItem.Name = "エラーログ表示EToolStripMenuItem";
+			this.エラーログ表示EToolStripMenuItem.Size = new System.Drawing.Size(223, 28);
+			this.エラーログ表示EToolStripMenuItem.Tag = "OpenErrorLog";
+			this.エラーログ表示EToolStripMenuItem.Text = "エラーログ表示(&E)";
 			// 
 			// toolStripSeparator4
 			// 
@@ -2008,8 +2008,8 @@ namespace WhaleWatcher.View
 		private System.Windows.Forms.ToolStripSeparator toolStripSeparator14 = null!;
 		private System.Windows.Forms.ToolStripMenuItem 観戦WToolStripMenuItem = null!;
 		private System.Windows.Forms.ToolStripMenuItem ヘルプHToolStripMenuItem = null!;
-		private System.Windows.Forms.ToolStripMenuItem エラーログ表示EToolStripMenuItem = null!;
 		private System.Windows.Forms.ToolStripMenuItem ログ表示LToolStripMenuItem = null!;
+		private System.Windows.Forms.ToolStripMenuItem エラーログ表示EToolStripMenuItem = null!;
 		private System.Windows.Forms.ToolStripSeparator toolStripSeparator4 = null!;
 		private System.Windows.Forms.ToolStripMenuItem バージョン確認VToolStripMenuItem = null!;
 		private System.Windows.Forms.ToolStripSeparator toolStripSeparator15 = null!;
