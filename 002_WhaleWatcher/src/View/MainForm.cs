@@ -595,8 +595,8 @@ namespace WhaleWatcher.View
 					{
 						// Ctrl+1 through Ctrl+9 map to the values 2 through 10. For example,
 						// Ctrl+1 gives 2 and Ctrl+9 gives 10.
-						var num = (int)c - (int)Keys.D1 + 2;
-						TheWhale.EffectManager!.AddCastleTestEffect(num);
+						var textLength = (int)c - (int)Keys.D1 + 2;
+						TheWhale.EffectManager!.AddCastleTestEffect(textLength);
 					}
 				}
 			}
