@@ -81,8 +81,8 @@ namespace WhaleWatcher.View
 			// Setting splitContainer2.SplitterDistance can raise resize or splitter events that
 			// call back into this method. A nested call gets null here and returns, so the
 			// adjustment never recurses.
-			using var e = splitterLock.Lock();
-			if (e is null)
+			using var locker = splitterLock.Lock();
+			if (locker is null)
 			{
 				return;
 			}
