@@ -1,6 +1,6 @@
 using WhaleLibrary.View;
 
-using ConverterValueToDecimal = Ragnarok.Forms.Converter.ValueToDecimalConverter;
+using Ragnarok.Forms.Converter;
 
 namespace WhaleWatcher.View.Control;
 
@@ -28,16 +28,16 @@ public class CandidateControl : UserControl
         }
 
         // 指し手位置Y
-        bindings.Add(headerYNumericUpDown, nameof(NumericUpDown.Value), model, nameof(Model.CandidateModel.TextPosY), new ConverterValueToDecimal());
+        bindings.Add(headerYNumericUpDown, nameof(NumericUpDown.Value), model, nameof(Model.CandidateModel.TextPosY), new ValueToDecimalConverter());
 
         // ヘッダ位置X
-        bindings.Add(headerXNumericUpDown, nameof(NumericUpDown.Value), model, nameof(Model.CandidateModel.HeaderPosX), new ConverterValueToDecimal());
+        bindings.Add(headerXNumericUpDown, nameof(NumericUpDown.Value), model, nameof(Model.CandidateModel.HeaderPosX), new ValueToDecimalConverter());
 
         // 指し手位置X
-        bindings.Add(moveXNumericUpDown, nameof(NumericUpDown.Value), model, nameof(Model.CandidateModel.MovePoxX), new ConverterValueToDecimal());
+        bindings.Add(moveXNumericUpDown, nameof(NumericUpDown.Value), model, nameof(Model.CandidateModel.MovePoxX), new ValueToDecimalConverter());
 
         // 勝率位置X
-        bindings.Add(winRateXNumericUpDown, nameof(NumericUpDown.Value), model, nameof(Model.CandidateModel.WinRatePosX), new ConverterValueToDecimal());
+        bindings.Add(winRateXNumericUpDown, nameof(NumericUpDown.Value), model, nameof(Model.CandidateModel.WinRatePosX), new ValueToDecimalConverter());
 
         // ヘッダ
         bindings.Add(headerTextBox, nameof(TextBox.Text), model, nameof(Model.CandidateModel.Header));
