@@ -48,7 +48,7 @@ public class CandidateControl : UserControl
             // locked there. Take limits the list to the original entry plus earlier candidates,
             // e.g. index 2 lists original, first and second, and never more than the six texts.
             useSameAsOrdinalComboBox.Enabled = (candidateIndex != 0);
-            useSameAsOrdinalComboBox.Items.AddRange(UseAsSameTextList.Take(candidateIndex + 1).ToArray());
+            useSameAsOrdinalComboBox.Items.AddRange(UseSameAsTextList.Take(candidateIndex + 1).ToArray());
             // Items are added first so the bound index has an entry to select. An index of 0 means
             // the original settings; any other value disables the colour button and font control
             // below.
@@ -78,7 +78,7 @@ public class CandidateControl : UserControl
     /// <summary>
     /// 「この候補手と同じ指し手設定を使用する」ボックスの表示テキストのリストです。
     /// </summary>
-    private static readonly string[] UseAsSameTextList = new string[]
+    private static readonly string[] UseSameAsTextList = new string[]
 {
         "オリジナル設定を使用",
         "第一候補手と同じ設定を使用",
