@@ -30,9 +30,9 @@ public class EnginesControl : UserControl
     /// </summary>
     public void Init(WatchDialogViewModel model, string settingPrefix)
     {
-        var list = TheApp.CopyEngineDataListAWS();
-        list.Insert(0, UsiEngineData.CreateNull());
-        Init(list, n => model.Settings.GetValue<Guid>($"{settingPrefix}SelectedEngineId{n + 1}"));
+        var engineDataList = TheApp.CopyEngineDataListAWS();
+        engineDataList.Insert(0, UsiEngineData.CreateNull());
+        Init(engineDataList, n => model.Settings.GetValue<Guid>($"{settingPrefix}SelectedEngineId{n + 1}"));
     }
 
     /// <summary>
