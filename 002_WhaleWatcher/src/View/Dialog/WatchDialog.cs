@@ -150,14 +150,14 @@ public partial class WatchDialog : Form
 
         try
         {
-            string engineSetting = "WD_";
-            this.settings.SetValue(engineSetting + "DialogPosition", this.Location);
+            string settingPrefix = "WD_";
+            this.settings.SetValue(settingPrefix + "DialogPosition", this.Location);
             // Four engine slots are saved, under keys numbered 1 to 4.
             for (var n = 0; n < 4; n++)
             {
                 var ec = this.enginesControl.EngineSelectControls[n];
-                this.settings.SetValue($"{engineSetting}SelectedEngineId{n + 1}", ec.SelectedEngineId);
-                this.settings.SetValue($"{engineSetting}SelectedEngineName{n + 1}", ec.EngineName);
+                this.settings.SetValue($"{settingPrefix}SelectedEngineId{n + 1}", ec.SelectedEngineId);
+                this.settings.SetValue($"{settingPrefix}SelectedEngineName{n + 1}", ec.EngineName);
             }
             this.settings.WD_KifuUrl = url;
             this.settings.WD_WatchIntervalSeconds = interval;
