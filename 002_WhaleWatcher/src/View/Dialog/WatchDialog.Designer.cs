@@ -123,7 +123,7 @@ partial class WatchDialog
         this.selectLiveKifuButton.TabIndex = 9;
         this.selectLiveKifuButton.Text = "棋譜";
         this.selectLiveKifuButton.UseVisualStyleBackColor = true;
-        this.selectLiveKifuButton.Click += new System.EventHandler(this.kifuListButton_Click);
+        this.selectLiveKifuButton.Click += new System.EventHandler(this.selectLiveKifuButton_Click);
         // 
         // initAtStartCheckBox
         // 

@@ -87,7 +87,7 @@ public partial class WatchDialog : Form
         }
     }
 
-    void kifuListButton_Click(object? sender, EventArgs e)
+    void selectLiveKifuButton_Click(object? sender, EventArgs e)
     {
         try
         {
