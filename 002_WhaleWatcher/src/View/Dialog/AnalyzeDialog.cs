@@ -21,7 +21,7 @@ public class AnalyzeDialog : Form
         var first = model.EngineDataList.FirstOrDefault();
         this.enginesControl.Init(model.EngineDataListWithNone, n => (n == 0 && first != null) ? first.Id : Guid.Empty);
         this.multiPVUpDown.Value = Ragnarok.MathEx.MathUtil.Between(
-            this.multiPVUpDown.Minimum, this.multiPVUpDown.Maximum, (decimal)model.Settings.AS_AnalyzeMultiPVCount);
+            this.multiPVUpDown.Minimum, this.multiPVUpDown.Maximum, model.Settings.AS_AnalyzeMultiPVCount);
     }
 
     /// <summary>

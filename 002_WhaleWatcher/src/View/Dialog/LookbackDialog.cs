@@ -14,7 +14,7 @@ public class LookbackDialog : AnalyzeDialog
         this.model = model;
         InitializeComponent();
         this.thinkTimeUpDown.Value = Ragnarok.MathEx.MathUtil.Between(
-            this.thinkTimeUpDown.Minimum, this.thinkTimeUpDown.Maximum, (decimal)model.ThinkTimeSeconds);
+            this.thinkTimeUpDown.Minimum, this.thinkTimeUpDown.Maximum, model.ThinkTimeSeconds);
         this.tailToHeadCheckBox.Checked = model.IsTailToHead;
     }
 

@@ -37,7 +37,7 @@ public partial class WatchDialog : Form
         // Assigning a value outside Minimum..Maximum (1..600) throws, so a stored value such as 0
         // is clamped to 1.
         this.watchIntervalUpDown.Value = Ragnarok.MathEx.MathUtil.Between(
-            this.watchIntervalUpDown.Minimum, this.watchIntervalUpDown.Maximum, (decimal)model.WatchIntervalSeconds);
+            this.watchIntervalUpDown.Minimum, this.watchIntervalUpDown.Maximum, model.WatchIntervalSeconds);
         this.initAtStartCheckBox.Checked = model.IsInitKifuAtStart;
         this.analyzeIsLatestOnlyCheckBox.Checked = model.IsAnalyzeLatestOnly;
         this.watchAutoEndCheckBox.Checked = model.IsModeAutoEnd;
