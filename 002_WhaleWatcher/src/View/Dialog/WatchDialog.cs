@@ -37,7 +37,7 @@ public partial class WatchDialog : Form
         // Assigning a value outside Minimum..Maximum (1..600) throws, so a stored value such as 0
         // is clamped to 1.
         this.watchIntervalUpDown.Value = Ragnarok.MathEx.MathUtil.Between(
-            this.watchIntervalUpDown.Minimum, this.watchIntervalUpDown.Maximum, (decimal)model.WatchIntervalSeconds);
+            this.watchIntervalUpDown.Minimum, this.watchIntervalUpDown.Maximum, model.WatchIntervalSeconds);
         this.initAtStartCheckBox.Checked = model.IsInitKifuAtStart;
         this.analyzeIsLatestOnlyCheckBox.Checked = model.IsAnalyzeLatestOnly;
         this.watchAutoEndCheckBox.Checked = model.IsModeAutoEnd;
@@ -87,7 +87,7 @@ public partial class WatchDialog : Form
         }
     }
 
-    void kifuListButton_Click(object? sender, EventArgs e)
+    void selectLiveKifuButton_Click(object? sender, EventArgs e)
     {
         try
         {
@@ -150,14 +150,14 @@ public partial class WatchDialog : Form
 
         try
         {
-            string engineSetting = "WD_";
-            this.settings.SetValue(engineSetting + "DialogPosition", this.Location);
+            string settingPrefix = "WD_";
+            this.settings.SetValue(settingPrefix + "DialogPosition", this.Location);
             // Four engine slots are saved, under keys numbered 1 to 4.
             for (var n = 0; n < 4; n++)
             {
                 var ec = this.enginesControl.EngineSelectControls[n];
-                this.settings.SetValue($"{engineSetting}SelectedEngineId{n + 1}", ec.SelectedEngineId);
-                this.settings.SetValue($"{engineSetting}SelectedEngineName{n + 1}", ec.EngineName);
+                this.settings.SetValue($"{settingPrefix}SelectedEngineId{n + 1}", ec.SelectedEngineId);
+                this.settings.SetValue($"{settingPrefix}SelectedEngineName{n + 1}", ec.EngineName);
             }
             this.settings.WD_KifuUrl = url;
             this.settings.WD_WatchIntervalSeconds = interval;
