@@ -57,7 +57,7 @@ public sealed class LibCommandsTests : IDisposable
             TheWhale.MainViewModel.RepresentFilePath = filePath;
             TheWhale.MainViewModel.EditMode = editMode;
         });
-        System.IO.File.Delete(path);
+        File.Delete(path);
     }
 
     /// <summary>
@@ -65,7 +65,7 @@ public sealed class LibCommandsTests : IDisposable
     /// </summary>
     private void Load()
     {
-        System.IO.File.WriteAllBytes(path, Util.SJisEncoding.GetBytes(Kif));
+        File.WriteAllBytes(path, Util.SJisEncoding.GetBytes(Kif));
         fixture.Invoke(() => LibCommands.LoadKifu(path, askForSave: false));
     }
 
@@ -88,7 +88,7 @@ public sealed class LibCommandsTests : IDisposable
     {
         Load();
         var dropped = Path.Combine(Path.GetTempPath(), $"dropped-{Guid.NewGuid():N}.kif");
-        System.IO.File.Copy(path, dropped);
+        File.Copy(path, dropped);
         try
         {
             // A dropped file is loaded with the save prompt; cancelled, the open record stays the overwrite target.
@@ -102,7 +102,7 @@ public sealed class LibCommandsTests : IDisposable
         }
         finally
         {
-            System.IO.File.Delete(dropped);
+            File.Delete(dropped);
         }
     }
 
@@ -202,11 +202,11 @@ public sealed class LibCommandsTests : IDisposable
     public void SaveFileOverwritesTheLoadedFileInShiftJis()
     {
         Load();
-        System.IO.File.WriteAllText(path, "");
+        File.WriteAllText(path, "");
 
         fixture.Invoke(() => LibCommands.SaveFile.Execute(null));
 
-        var text = Util.SJisEncoding.GetString(System.IO.File.ReadAllBytes(path));
+        var text = Util.SJisEncoding.GetString(File.ReadAllBytes(path));
         Assert.Contains("先手：先手太郎", text);
         Assert.Contains("同　銀(31)", text);
         var saved = KifuReader.Load(path);

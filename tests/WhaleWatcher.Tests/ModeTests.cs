@@ -51,7 +51,7 @@ public sealed class ModeTests : IDisposable
             TheWhale.MainViewModel.RepresentFilePath = filePath;
             TheWhale.MainViewModel.EditMode = editMode;
         });
-        System.IO.File.Delete(path);
+        File.Delete(path);
     }
 
     private static Piece W(Piece piece) => PieceUtil.With(piece, Colour.White);
