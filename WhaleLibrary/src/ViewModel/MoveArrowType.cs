@@ -9,7 +9,6 @@ namespace WhaleLibrary.ViewModel
 		/// 解析の候補手(順位で色分け)
 		/// </summary>
 		Analysis,
-		Square1 = Analysis,
 		/// <summary>
 		/// 対局の指し手(手番で色分け)
 		/// </summary>

@@ -312,7 +312,7 @@ namespace WhaleWatcher.AppModes
 					?.Select(e => e?.MoveList?.FirstOrDefault())
 					.Where(e => e != null);
 				TheWhale.MoveArrowViewModel.SetMoveArrow(
-					MoveArrowType.Square1, moves, AnalyzeNode);
+					MoveArrowType.Analysis, moves, AnalyzeNode);
 			}
 
 			TheWhale.NodeTree.FireInfoUpdated();
